@@ -4,6 +4,8 @@ using System.Text;
 using System.Xml;
 using System.Diagnostics;
 using System.Drawing;
+using Hulu;
+using LogFileHelper;
 
 namespace GlobalParams
 {
@@ -26,8 +28,9 @@ namespace GlobalParams
                 {
                     hotKeySlot13 = new M_Model.M_HotKey()
                     {
-                        KeyModifier = M_Model.EnumCommand.Control,
-                        Key = "D"
+                        KeyModifier = M_Model.KeyModifiers.Control,
+                        RealKeyModifier = System.Windows.Forms.Keys.ControlKey,
+                        Key = System.Windows.Forms.Keys.D
                     };
                 }
                 return hotKeySlot13;
@@ -55,8 +58,9 @@ namespace GlobalParams
                 {
                     hotKeySlot14 = new M_Model.M_HotKey()
                     {
-                        KeyModifier = M_Model.EnumCommand.Control,
-                        Key = "W"
+                        KeyModifier = M_Model.KeyModifiers.Control,
+                        RealKeyModifier = System.Windows.Forms.Keys.ControlKey,
+                        Key = System.Windows.Forms.Keys.W
                     };
                 }
                 return hotKeySlot14;
@@ -217,7 +221,7 @@ namespace GlobalParams
                         retryCount = -4;
                     if (retryCount > 4)
                         retryCount = 4;
-                    isDebugMode = false;
+                    isEnabled = false;
                 }
 
                 return retryCount;
@@ -629,14 +633,14 @@ namespace GlobalParams
                 // therefore never cached, and config is read again on every get.
                 if (lastPoint == Point.Empty)
                 {
-                    lastPoint = GetPointFromString((string)primaryConfig.GetObjectByKey("FormControlPosionNew"));
+                    lastPoint = ((string)primaryConfig.GetObjectByKey("FormControlPosionNew")).ToPoint();
                 }
                 return lastPoint;
             }
             set
             {
                 lastPoint = value;
-                // Stored as "X,Y", e.g. a point at 120,45 becomes "120,45". GetPointFromString has
+                // Stored as "X,Y", e.g. a point at 120,45 becomes "120,45". ToPoint has
                 // to read this format back.
                 primaryConfig.SetValueByKey("FormControlPosionNew", value.X.ToString() + "," + value.Y.ToString());
             }
@@ -653,7 +657,7 @@ namespace GlobalParams
                 // from config on each get.
                 if (formBounds == Rectangle.Empty)
                 {
-                    formBounds = GetRectangleFromString((string)primaryConfig.GetObjectByKey("FormControlRectangleNew"));
+                    formBounds = ParseRectangle((string)primaryConfig.GetObjectByKey("FormControlRectangleNew"));
                 }
                 return formBounds;
             }

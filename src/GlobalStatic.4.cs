@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Xml;
 using Hulu;
+using LogFileHelper;
 using Newtonsoft.Json;
 
 namespace GlobalParams

@@ -1,4 +1,5 @@
 using System;
+using Hulu;
 namespace GlobalParams
 {
     public partial class GlobalStatic
@@ -8,37 +9,39 @@ namespace GlobalParams
         private static readonly object _lock = new object();
         private static GlobalStatic _instance;
         private Welbeno.ConfigXml _userConfig;
-        private Welbeno.ConfigXml _config;
+        private Welbeno.ConfigXml primaryConfig;
         private System.Drawing.Point _startPoint = System.Drawing.Point.Empty;
         private System.Drawing.Point _moneyReceivePoint = System.Drawing.Point.Empty;
         private string _userPWD;
-        private System.Collections.Generic.List<System.Tuple<string, string, string>> _tupleItems;
-        private M_Model.M_HotKey _keyReceiveMoeny;
-        private M_Model.M_HotKey _keyCloseForm;
-        private M_Model.M_HotKey _keyOpenSet;
-        private M_Model.M_HotKey _keyDetailPort;
-        private M_Model.M_HotKey _keyNumberOne;
-        private M_Model.M_HotKey _keyNumberTwo;
-        private M_Model.M_HotKey _keyJiaojieban;
-        private M_Model.M_HotKey _keysOrderDetail;
-        private M_Model.M_HotKey _keysReceiveMoeny;
-        private M_Model.M_HotKey _keySumPage;
-        private M_Model.M_HotKey _keyReFundPage;
-        private M_Model.M_HotKey _keyHideShowKeyBoard;
+        private System.Collections.Generic.List<System.Tuple<string, string, string>> tripleList;
+        private M_Model.M_HotKey hotKeySlot12;
+        private M_Model.M_HotKey hotKeySlot11;
+        private M_Model.M_HotKey hotKeySlot13;
+        private M_Model.M_HotKey hotKeySlot14;
+        private M_Model.M_HotKey hotKeySlot07;
+        private M_Model.M_HotKey hotKeySlot08;
+        private M_Model.M_HotKey hotKeySlot03;
+        private M_Model.M_HotKey hotKeySlot02;
+        private M_Model.M_HotKey hotKeySlot01;
+        private M_Model.M_HotKey hotKeySlot10;
+        private M_Model.M_HotKey hotKeySlot09;
+        private M_Model.M_HotKey hotKeySlot04;
+        private M_Model.M_HotKey hotKeySlot05;
+        private M_Model.M_HotKey hotKeySlot06;
         private M_Model.M_HotKey _keyPrevious;
         private M_Model.M_HotKey _keyNext;
-        private System.Collections.Generic.List<M_Model.M_HotKey_Map> _hotKeyMaps;
-        private int _intValue;
-        private bool _isEnabled = true;
-        private System.Text.Encoding _printerEncoding;
+        private System.Collections.Generic.List<M_Model.M_HotKey_Map> hotKeyMaps;
+        private int retryCount;
+        private bool isEnabled = true;
+        private System.Text.Encoding printerEncoding;
         private string _defaultName = "DEFAULT_NAME";
-        private System.Drawing.Point _formPoint = System.Drawing.Point.Empty;
-        private System.Drawing.Rectangle _formRect = System.Drawing.Rectangle.Empty;
-        private System.Drawing.Rectangle _ocrRect = System.Drawing.Rectangle.Empty;
-        private System.Collections.Generic.List<M_Model.M_ClearTable> _clearTableTongyong;
-        private System.Collections.Generic.List<M_Model.M_ClearTable> _clearTableZhifubao;
-        private System.Collections.Generic.List<M_Model.M_ClearTable> _clearTableWeChat;
-        private System.Collections.Generic.List<M_Model.M_ClearTable> _clearTableYunshanfu;
+        private System.Drawing.Point lastPoint = System.Drawing.Point.Empty;
+        private System.Drawing.Rectangle formBounds = System.Drawing.Rectangle.Empty;
+        private System.Drawing.Rectangle screenBounds = System.Drawing.Rectangle.Empty;
+        private System.Collections.Generic.List<M_Model.M_ClearTable> clearTablesWeChat;
+        private System.Collections.Generic.List<M_Model.M_ClearTable> clearTablesGeneral;
+        private System.Collections.Generic.List<M_Model.M_ClearTable> clearTablesAlipay;
+        private System.Collections.Generic.List<M_Model.M_ClearTable> clearTablesCloud;
         private string _formClassNameText = "";
         private string _formTextValue = "";
         private string _formCindexText = "";
@@ -56,6 +59,11 @@ namespace GlobalParams
         private M_Model.M_ScanCodeKey_Map _scanCodeKeyMap;
         private int _intIndex;
         private bool _isActive = true;
+        private string fileSavePath;
+        private string pendingText;
+        private string ocrTemplate;
+        private string printerTemplate;
+        private string configFilePath;
 
         #endregion
 
@@ -83,7 +91,7 @@ namespace GlobalParams
         {
             LogFileHelper.LogHelper.WriteLog("LOG_MESSAGE" + System.Environment.CurrentDirectory);
             this._userConfig = new Welbeno.ConfigXml(System.Windows.Forms.Application.StartupPath, "USER_CONFIG_FILE", "USER_CONFIG_ROOT");
-            this._config = new Welbeno.ConfigXml(System.Windows.Forms.Application.StartupPath, "CONFIG_FILE", null);
+            this.primaryConfig = new Welbeno.ConfigXml(System.Windows.Forms.Application.StartupPath, "CONFIG_FILE", null);
         }
 
         #endregion
@@ -106,11 +114,11 @@ namespace GlobalParams
             KeysReceiveMoeny = new M_Model.M_HotKey();
             KeysOrderDetail = new M_Model.M_HotKey();
             KeyJiaojieban = new M_Model.M_HotKey();
-            KeyHideShowKeyBoard = new M_Model.M_HotKey { KeyCode = System.Windows.Forms.Keys.Tab };
+            KeyHideShowKeyBoard = new M_Model.M_HotKey { Key = System.Windows.Forms.Keys.Tab };
             KeyReFundPage = new M_Model.M_HotKey();
             KeySumPage = new M_Model.M_HotKey();
-            KeyCloseForm = new M_Model.M_HotKey { KeyCode = System.Windows.Forms.Keys.Escape };
-            KeyReceiveMoeny = new M_Model.M_HotKey { KeyCode = System.Windows.Forms.Keys.Return };
+            KeyCloseForm = new M_Model.M_HotKey { Key = System.Windows.Forms.Keys.Escape };
+            KeyReceiveMoeny = new M_Model.M_HotKey { Key = System.Windows.Forms.Keys.Return };
             KeyOpenSet = new M_Model.M_HotKey();
             KeyDetailPort = new M_Model.M_HotKey();
             KeyNumberTwo = new M_Model.M_HotKey();
@@ -128,7 +136,7 @@ namespace GlobalParams
             RefundPrinterEnable = false;
             RefundPrinterTime = 1;
             CloseFormAutoTime = decimal.One;
-            PrinterEncodeing = System.Text.Encoding.GetEncoding("PRINTER_ENCODING");
+            PrinterEncodeing = null;
             IsPayWayBill = true;
             CurrentMoneyRec = default(M_Model.M_RecoginzeMoneyType);
             OCRX = 0;
@@ -171,15 +179,15 @@ namespace GlobalParams
             {
                 if(_startPoint == System.Drawing.Point.Empty)
                 {
-                    _startPoint = ParsePoint(this._config.Element("Start").Value);
+                    _startPoint = this.primaryConfig.Element("Start").Value.ToPoint();
                 }
-                _startPoint = CheckPoint(_startPoint);
+                _startPoint = ScreenHelper.GetScreenPoint(_startPoint);
                 return _startPoint;
             }
             set
             {
-                _startPoint = CheckPoint(value);
-                this._config.Element("Start").Value = _startPoint.X.ToString() + "," + _startPoint.Y.ToString();
+                _startPoint = ScreenHelper.GetScreenPoint(value);
+                this.primaryConfig.Element("Start").Value = _startPoint.X.ToString() + "," + _startPoint.Y.ToString();
             }
         }
 
@@ -191,15 +199,15 @@ namespace GlobalParams
             {
                 if(_moneyReceivePoint == System.Drawing.Point.Empty)
                 {
-                    _moneyReceivePoint = ParsePoint(this._config.Element("MoneyReceivePoint").Value);
+                    _moneyReceivePoint = this.primaryConfig.Element("MoneyReceivePoint").Value.ToPoint();
                 }
-                _moneyReceivePoint = CheckPoint(_moneyReceivePoint);
+                _moneyReceivePoint = ScreenHelper.GetScreenPoint(_moneyReceivePoint);
                 return _moneyReceivePoint;
             }
             set
             {
-                _moneyReceivePoint = CheckPoint(value);
-                _config.Element("MoneyReceivePoint").Value = _moneyReceivePoint.X.ToString() + "," + _moneyReceivePoint.Y.ToString();
+                _moneyReceivePoint = ScreenHelper.GetScreenPoint(value);
+                primaryConfig.Element("MoneyReceivePoint").Value = _moneyReceivePoint.X.ToString() + "," + _moneyReceivePoint.Y.ToString();
             }
         }
 

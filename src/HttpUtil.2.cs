@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using GlobalParams.HttpHelper;
 using Newtonsoft.Json.Linq;
+using LogFileHelper;
 
 namespace GlobalParams
 {
@@ -27,7 +28,7 @@ namespace GlobalParams
                 return w;
             }
             s1 = 0;
-            if (GetLoginMode(GetGlobalStatic()) == 0)
+            if (GetLoginType(GetGlobalStatic()) == 0)
             {
                 lAccess = CallState;
                 while (s1 < 3)
@@ -58,7 +59,7 @@ namespace GlobalParams
                     w = lRoleResult != null;
                 }
             }
-            else if (GetLoginMode(GetGlobalStatic()) == 1)
+            else if (GetLoginType(GetGlobalStatic()) == 1)
             {
                 while (s1 < 3)
                 {
@@ -98,7 +99,7 @@ namespace GlobalParams
             {
                 sw.Start();
                 _key = "";
-                _key = CreateAppClientToken();
+                _key = GetKey();
                 if (string.IsNullOrEmpty(_key))
                 {
                     netErr = true;
@@ -108,7 +109,7 @@ namespace GlobalParams
                 UserName = userID; Credential = password;
                 JObject w = new JObject();
                 w.Add(new JProperty("loginName", userID));
-                w.Add(new JProperty("userPassword",Md5Encrypt(password)));
+                w.Add(new JProperty("userPassword",ComputeMd5Hex(password)));
                 w.Add(new JProperty("userName", ReadStoredKey()));
                 w.Add(new JProperty("accessMode", 15));
                 RemoveHeader("X-AUTH-TOKEN");
@@ -128,7 +129,7 @@ namespace GlobalParams
                 string defCode = (string)r["defCode"];
                 if (code == "00000" && defCode == "000000")
                 {
-                    JObject j = JObject.Parse(DecryptAes((string)r["data"], _key, false));
+                    JObject j = JObject.Parse((string)DecryptAes((string)r["data"], _key, false));
                     _token = (string)j["X-AUTH-TOKEN"];
                     _openId = (string)j["openId"];
                     _indexId = (string)j["indexId"];
@@ -142,7 +143,7 @@ namespace GlobalParams
                         strError = "您已登录，请重新登录";
                         return false;
                     }
-                    SetExpiredMsg(GetClientConfig(), g);
+                    SetExpiredMsg(GetGlobalStatic(), g);
                     return true;
                 }
                 else
@@ -173,7 +174,7 @@ namespace GlobalParams
             {
                 sw.Start();
                 _key = "";
-                _key = CreateAppClientToken();
+                _key = GetKey();
                 if (string.IsNullOrEmpty(_key))
                 {
                     strError = "客户端加密认证信息有误";
@@ -227,7 +228,7 @@ namespace GlobalParams
             {
                 sw.Start();
                 _key = "";
-                _key = CreateAppClientToken();
+                _key = GetKey();
                 if (string.IsNullOrEmpty(_key))
                 {
                     netErr = true;
@@ -257,7 +258,7 @@ namespace GlobalParams
                 code = (string)r["code"];
                 if ("00000" == code && "000000" == (string)r["defCode"])
                 {
-                    JObject j = JObject.Parse(DecryptAes((string)r["data"], _key, false));
+                    JObject j = JObject.Parse((string)DecryptAes((string)r["data"], _key, false));
                     _token = (string)j["X-AUTH-TOKEN"];
                     _openId = (string)j["openId"];
                     _indexId = (string)j["indexId"];
@@ -273,7 +274,7 @@ namespace GlobalParams
                         return false;
                     }
                     SetPorExp((string)j["serviceExpiredDays"]);
-                    SetExpiredMsg(GetClientConfig(), g);
+                    SetExpiredMsg(GetGlobalStatic(), g);
                     object lGlobal = GetGlobalStatic();
                     string lServicePassword = (string)j["updateServicePassword"];
                     ServicePassword = lServicePassword;
@@ -283,10 +284,10 @@ namespace GlobalParams
                     PasswordValidate = lValidate;
                     SetPasswordValidate(lGlobalValidate, lValidate);
                     object lGlobalSetting = GetGlobalStatic();
-                    object lConfig = GetClientConfig();
+                    object lConfig = GetGlobalStatic();
                     string lTerminalSetting = (string)j["terminalSetting"];
                     SetTerminalSetting(lConfig, lTerminalSetting);
-                    SetGlobalTerminalSetting(lGlobalSetting, lTerminalSetting);
+                    SetTerminalSetting(lGlobalSetting, lTerminalSetting);
                     IsRefreshToken = true;
                     return true;
                 }

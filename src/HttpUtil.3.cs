@@ -63,7 +63,7 @@ namespace GlobalParams
             postObj.Add("token", _token);
             AppendCommonParams(postObj);
 
-            JObject RetObj = SendAuthenticatedRequest(GetAppContext().MngOrderList, postObj, out strError);
+            JObject RetObj = SendAuthenticatedRequest(ContextFactory.Default.MngOrderList, postObj, out strError);
 
             if (RetObj == null)
             {
@@ -90,14 +90,14 @@ namespace GlobalParams
             }
             // The data field is decrypted with _key and parsed; a parse failure is logged and
             // yields null while strError stays as set so far, possibly empty.
-            string resultstr = UIServerHelper.rsaDecrypt(RetObj["data"].ToString(), _key, false);
+            string resultstr = (string)DecryptAes(RetObj["data"].ToString(), _key, false);
             try
             {
-                return UIServerHelper.ToJson(resultstr) as JObject;
+                return DeserializeJson(resultstr) as JObject;
             }
             catch (Exception err)
             {
-                AppLoger.Log("交易流水--反序列化出错", err);
+                LogInfo("交易流水--反序列化出错", err);
                 return null;
             }
         }
@@ -129,7 +129,7 @@ namespace GlobalParams
                 postObj.Add("openId", _openId);
                 postObj.Add("indexId", _indexId);
                 AppendCommonParams(postObj);
-                JObject ret = SendAuthenticatedRequest(GetAppContext().CustGroupUriR003, postObj, out strError);
+                JObject ret = SendAuthenticatedRequest(ContextFactory.Default.CustGroupUriR003, postObj, out strError);
                 if (ret == null)
                 {
                     strError = "服务器处理异常";
@@ -143,11 +143,11 @@ namespace GlobalParams
                     // otherwise the server's errMsg is returned as the error.
                     if (roll.Equals("success") && msg.Equals("请求参数未经加密"))
                     {
-                        string data = UIServerHelper.rsaDecrypt(ret["data"].ToString(), _key, false);
+                        string data = (string)DecryptAes(ret["data"].ToString(), _key, false);
 
                         try
                         {
-                            JObject retObj = UIServerHelper.ToJson(data) as JObject;
+                            JObject retObj = DeserializeJson(data) as JObject;
                             // The parsed list is kept in RollData; GetStoreNew and ChangeRollLogin
                             // read roles from it later.
                             RollData = retObj;
@@ -156,7 +156,7 @@ namespace GlobalParams
                         catch (Exception err)
                         {
                             strError = "返回对象反序列化异常";
-                            AppLoger.Log("GetUserRollListNew 反序列化异常", err);
+                            LogInfo("GetUserRollListNew 反序列化异常", err);
                             return null;
                         }
                     }
@@ -173,7 +173,7 @@ namespace GlobalParams
 
                 // The finally block logs elapsed time whether the call returns normally or throws.
                 stopwatch.Stop();
-                AppLoger.Log("查询角色列表耗时 " + stopwatch.ElapsedMilliseconds.ToString() + LookupString(14912), null);
+                LogInfo("查询角色列表耗时 " + stopwatch.ElapsedMilliseconds.ToString() + LookupString(14912), null);
                 #endregion
             }
         }
@@ -205,7 +205,7 @@ namespace GlobalParams
                 postObj.Add("indexId", _indexId);
                 postObj.Add("token", _token);
                 postObj.Add("roleId", role[LookupString(16756)].ToString());
-                JObject ret = SendAuthenticatedRequest(GetAppContext().CustGroupUriR004, postObj, out message);
+                JObject ret = SendAuthenticatedRequest(ContextFactory.Default.CustGroupUriR004, postObj, out message);
                 if (ret == null)
                 {
                     result = false;
@@ -217,11 +217,11 @@ namespace GlobalParams
                 {
                     if (ret["errCode"].ToString().Equals("success"))
                     {
-                        string data = UIServerHelper.rsaDecrypt(ret["data"].ToString(), _key, false);
+                        string data = (string)DecryptAes(ret["data"].ToString(), _key, false);
 
                         try
                         {
-                            JObject retObj = UIServerHelper.ToJson(data) as JObject;
+                            JObject retObj = DeserializeJson(data) as JObject;
                             if (retObj != null)
                             {
                                 // The storeList array is kept in RollList as well as returned.
@@ -236,7 +236,7 @@ namespace GlobalParams
                         }
                         catch (Exception err)
                         {
-                            GlobalParams.AppLoger.Log("GetStoreNew 反序列化异常", err);
+                            LogInfo("GetStoreNew 反序列化异常", err);
                             message = "返回对象反序列化异常";
                             result = false;
                             arrRoleCode = null;
@@ -263,7 +263,7 @@ namespace GlobalParams
 
                 #region 计时代码
                 stopwatch.Stop();
-                AppLoger.Log("商户查询耗时 " + stopwatch.ElapsedMilliseconds.ToString() + LookupString(14912), null);
+                LogInfo("商户查询耗时 " + stopwatch.ElapsedMilliseconds.ToString() + LookupString(14912), null);
                 #endregion
             }
         }
@@ -295,7 +295,7 @@ namespace GlobalParams
             AppendCommonParams(postObj);
             // This call takes no strError out parameter; a null reply is reported as a network
             // error through netErr.
-            JObject ret = SendRequestWithFallback(GetAppContext().LoginByRole, postObj);
+            JObject ret = SendRequestWithFallback(ContextFactory.Default.LoginByRole, postObj);
             if (ret == null)
             {
                 netErr = true;
@@ -315,10 +315,10 @@ namespace GlobalParams
                     PendingRoleId = _roleId;
                     PendingGroupId = _groupId;
                     PendingMerNo = _merNo;
-                    string data = UIServerHelper.rsaDecrypt(ret["data"].ToString(), _key, false);
+                    string data = (string)DecryptAes(ret["data"].ToString(), _key, false);
                     try
                     {
-                        JObject retObj = UIServerHelper.ToJson(data) as JObject;
+                        JObject retObj = DeserializeJson(data) as JObject;
                         // The new token, openId and indexId replace the session values and are
                         // pushed into the request headers, so every later call runs as the
                         // switched role.
@@ -336,7 +336,7 @@ namespace GlobalParams
                     }
                     catch (Exception err)
                     {
-                        AppLoger.Log("返回对象反序列化异常", err);
+                        LogInfo("返回对象反序列化异常", err);
                         strError = "返回对象反序列化异常";
                         return null;
                     }

@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using M_Model;
+using Welbeno;
+using LogFileHelper;
 
 namespace GlobalParams
 {

@@ -2,6 +2,7 @@ using System;
 using Newtonsoft.Json.Linq;
 using GlobalParams.HttpHelper;
 using M_Model;
+using LogFileHelper;
 
 
 namespace GlobalParams
@@ -45,8 +46,8 @@ namespace GlobalParams
                         return null;
                     }
                     JObject jObjCode;
-                    string data = (string)DecryptAes(jObj[HFUploadInfo.data].ToString(), AesKey, false);
-                    LogHelper.Info("配货进度返回数据：" + data, null);
+                    string data = (string)DecryptAes(jObj[HFUploadInfo.data].ToString(), _key, false);
+                    LogInfo("配货进度返回数据：" + data, null);
                     try
                     {
                         jObjCode = JObject.Parse(data);
@@ -63,7 +64,7 @@ namespace GlobalParams
                     catch (Exception ee)
                     {
                         strError = "输出格式有误！";
-                        LogHelper.Error("QueryOrderDetails ", ee);
+                        LogError("QueryOrderDetails ", ee);
                         return null;
                     }
                 }
@@ -112,13 +113,13 @@ namespace GlobalParams
                 // The caller cannot tell the two apart.
                 if (jRet == null || jRet[HFUploadInfo.data] == null)
                 {
-                    LogHelper.Error("App_UPDATE接口" + (jRet == null ? null : jRet.ToString()), null);
+                    LogError("App_UPDATE接口" + (jRet == null ? null : jRet.ToString()), null);
 
                     return null;
                 }
                 else
                 {
-                    jRet = JObject.Parse((string)DecryptAes(jRet[HFUploadInfo.data].ToString(), AesKey, false));
+                    jRet = JObject.Parse((string)DecryptAes(jRet[HFUploadInfo.data].ToString(), _key, false));
                 }
 
             }
@@ -143,7 +144,7 @@ namespace GlobalParams
 
             jObject.Add(HFUploadInfo.INDEXS_ID, _indexId);
 
-            jObject.Add(HFUploadInfo.userId, GetGlobalStatic().UserId);
+            jObject.Add(HFUploadInfo.userId, UserName);
 
             jObject.Add(HFUploadInfo.code, HFUploadInfo.materialCode);
 
@@ -163,7 +164,7 @@ namespace GlobalParams
             }
             else if (jRet[HFUploadInfo.code].ToString().Equals(HFUploadInfo.Success))
             {
-                string _data = (string)DecryptAes(jRet[HFUploadInfo.data].ToString(), AesKey, false);
+                string _data = (string)DecryptAes(jRet[HFUploadInfo.data].ToString(), _key, false);
 
                 JArray jsonObj;
 
@@ -177,7 +178,7 @@ namespace GlobalParams
                 {
                     strError = "输出格式有误！";
 
-                    LogHelper.Error("查询物料列表接口", ee);
+                    LogError("查询物料列表接口", ee);
 
                     return null;
                 }
@@ -221,7 +222,7 @@ namespace GlobalParams
                 // request error is kept if there is one, or else the server message is used.
                 if (string.Equals(status, HFUploadInfo.verifyToken) && code.Equals(HFUploadInfo.Success))
                 {
-                    string data = (string)DecryptAes(jObj[HFUploadInfo.data].ToString(), AesKey, false);
+                    string data = (string)DecryptAes(jObj[HFUploadInfo.data].ToString(), _key, false);
                     JObject jsonObj = null;
                     try
                     {
@@ -230,7 +231,7 @@ namespace GlobalParams
                     catch (Exception ee)
                     {
                         strError = "输出格式有误！";
-                        LogHelper.Error("SumStatic", ee);
+                        LogError("SumStatic", ee);
                         jsonObj = null;
                     }
                     return jsonObj;
@@ -266,7 +267,7 @@ namespace GlobalParams
             jRet.Add(HFUploadInfo.object_id, _openId);
             // Any LoginType other than 0 sends UserName in the version field. Type 0 sends the
             // stored key.
-            if (GetGlobalStatic().LoginType != 0)
+            if (GetLoginType(GetGlobalStatic()) != 0)
             {
                 jRet.Add(HFUploadInfo.VERSION, UserName);
             }
@@ -285,7 +286,7 @@ namespace GlobalParams
                 string code = jObj[HFUploadInfo.code].ToString();
                 if (string.Equals(status, HFUploadInfo.verifyToken) && code.Equals(HFUploadInfo.Success))
                 {
-                    string data = (string)DecryptAes(jObj[HFUploadInfo.data].ToString(), AesKey, false);
+                    string data = (string)DecryptAes(jObj[HFUploadInfo.data].ToString(), _key, false);
                     try
                     {
                         JObject jsonObj = (JObject)JObject.Parse(data);
@@ -313,7 +314,7 @@ namespace GlobalParams
                     catch (Exception ee)
                     {
                         strError = "输出格式有误！";
-                        LogHelper.Error("LoginByOpenId", ee);
+                        LogError("LoginByOpenId", ee);
                         return false;
                     }
                 }

@@ -21,9 +21,9 @@ namespace GlobalParams
             // A null, empty or whitespace-only id falls back to DefaultTerminalId, so the request
             // always carries a terminalInnerId. For example, "  " sends DefaultTerminalId.
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("terminalInnerId", terminalInnerId == null || terminalInnerId.Trim().Equals("") ? DefaultTerminalId : terminalInnerId));
-            LoggerBase.LogInfo("响应包：" + jobject.ToString(), null);
+            LogInfo("响应包：" + jobject.ToString(), null);
 
-            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest("provider/store/swap_pre/query", jobject, out strError);
+            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "provider/store/swap_pre/query", jobject, out strError);
 
             if (result != null)
             {
@@ -33,8 +33,8 @@ namespace GlobalParams
                 {
                     // The payload arrives encoded under "Data" and has to go through
                     // JsonGZUtil.JsonDecode with this._key before it can be parsed as JSON.
-                    string data = (string)JsonGZUtil.JsonDecode((string)result.GetValue("Data"), this._key, false);
-                    LoggerBase.LogInfo("data：" + data, null);
+                    string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
+                    LogInfo("data：" + data, null);
                     Newtonsoft.Json.Linq.JObject jObject;
                     try
                     {
@@ -45,7 +45,7 @@ namespace GlobalParams
                     catch (Exception e)
                     {
                         strError = "response data convert error";
-                        LoggerBase.LogError("返回错误：", e);
+                        LogError("返回错误：", e);
                         jObject = null;
                     }
                     return jObject;
@@ -83,15 +83,15 @@ namespace GlobalParams
             // A blank id is replaced by DefaultTerminalId here in the same way as for the preview
             // request.
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("terminalInnerId", terminalInnerId == null || terminalInnerId.Trim().Equals("") ? DefaultTerminalId : terminalInnerId));
-            LoggerBase.LogInfo("响应包：" + jobject.ToString(), null);
-            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest("provider/store/swap_save", jobject, out strError);
+            LogInfo("响应包：" + jobject.ToString(), null);
+            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "provider/store/swap_save", jobject, out strError);
 
             if (result != null)
             {
                 if (!this.IsFail(result.GetValue("Status") + ""))
                 {
-                    string data = (string)JsonGZUtil.JsonDecode((string)result.GetValue("Data"), this._key, false);
-                    LoggerBase.LogInfo("data：" + data, null);
+                    string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
+                    LogInfo("data：" + data, null);
                     Newtonsoft.Json.Linq.JObject jObject;
                     try
                     {
@@ -100,7 +100,7 @@ namespace GlobalParams
                     catch (Exception e)
                     {
                         strError = "response data convert error";
-                        LoggerBase.LogError("返回错误：", e);
+                        LogError("返回错误：", e);
                         jObject = null;
                     }
                     return jObject;
@@ -150,13 +150,13 @@ namespace GlobalParams
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("pageSize", pageSize));
 
             
-            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest("provider/store/swap_query", jobject,out strError);
+            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "provider/store/swap_query", jobject,out strError);
 
             if (result != null)
             {
                 if (!this.IsFail(result.GetValue("Status")+""))
                 {
-                    string data = (string)JsonGZUtil.JsonDecode((string)result.GetValue("Data"), this._key, false);
+                    string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
                     Newtonsoft.Json.Linq.JObject jObject;
                     try
                     {
@@ -165,7 +165,7 @@ namespace GlobalParams
                     catch (Exception e)
                     {
                         strError = "response data convert error";
-                        LoggerBase.LogError("返回错误：", e);
+                        LogError("返回错误：", e);
                         jObject = null;
                     }
                     return jObject;
@@ -199,15 +199,15 @@ namespace GlobalParams
             // The record id is sent as given, with no default and no blank check, unlike the
             // terminal id in the other calls.
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("terminalHandRecordId", terminalHandRecordId));
-            LoggerBase.LogInfo("响应包：" + jobject.ToString(), null);
+            LogInfo("响应包：" + jobject.ToString(), null);
            
-            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest("provider/store/swap_detail", jobject, out strError);
+            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "provider/store/swap_detail", jobject, out strError);
             if (result != null)
             {
                 if (!this.IsFail(result.GetValue("Status")+""))
                 {
-                    string data = (string)JsonGZUtil.JsonDecode((string)result.GetValue("Data"), this._key, false);
-                    LoggerBase.LogInfo("data：" + data, null);
+                    string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
+                    LogInfo("data：" + data, null);
 
                     // Any parse or cast failure becomes a null return with strError set, so
                     // callers need to test for null rather than catch.
@@ -218,7 +218,7 @@ namespace GlobalParams
                     catch (Exception e)
                     {
                         strError = "response data convert error";
-                        LoggerBase.LogError("返回错误：", e);
+                        LogError("返回错误：", e);
                         return null;
                     }
                 }
@@ -256,13 +256,13 @@ namespace GlobalParams
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("startDate", startTime));
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("endDate", endTime));
             
-            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest("order/getPayRecordForPrint", jobject, out strError);            
+            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "order/getPayRecordForPrint", jobject, out strError);            
             if (result != null)
             {
                 if (!this.IsFail(result.GetValue("Status")+""))
                 {
-                    string data = (string)JsonGZUtil.JsonDecode((string)result.GetValue("Data"), this._key, false);
-                    LoggerBase.LogInfo("data：" + data, null);
+                    string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
+                    LogInfo("data：" + data, null);
                     try
                     {
                         return (Newtonsoft.Json.Linq.JObject)JsonConvert.DeserializeObject(data);
@@ -270,7 +270,7 @@ namespace GlobalParams
                     catch (Exception e)
                     {
                         strError = "response data convert error";
-                        LoggerBase.LogError("返回错误：", e);
+                        LogError("返回错误：", e);
                         return null;
                     }
                 }
@@ -301,21 +301,21 @@ namespace GlobalParams
             Newtonsoft.Json.Linq.JArray jarrayShop = new Newtonsoft.Json.Linq.JArray();
             // shopIds is sent as a one-element array holding only the current shop's id; this
             // needs Globals.CurrentShop to be set before the call.
-            jarrayShop.Add(Globals.CurrentShop.ShopId);
+            jarrayShop.Add(GlobalMemory.ShopNumber);
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("shopIds", jarrayShop));
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("openId", _openId));
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("indexId", _indexId));
             // Besides the authenticated request, openId, indexId and accessToken are also placed
             // in the body for this endpoint.
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("accessToken", _token));
-            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest("provider/shop/shop_prudect_list", jobject, out strError);
+            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "provider/shop/shop_prudect_list", jobject, out strError);
             if (result != null)
             {
                 if (!this.IsFail(result.GetValue("Status") + ""))
                 {
                     JArray jarray = null;
-                    string data = (string)JsonGZUtil.JsonDecode((string)result.GetValue("Data"), this._key, false);
-                    LoggerBase.LogInfo("data：" + data, null);
+                    string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
+                    LogInfo("data：" + data, null);
                     try
                     {
                         // Any failure here (no "results" key, a non-array value, unparseable data)
@@ -325,7 +325,7 @@ namespace GlobalParams
                     }
                     catch (Exception e)
                     {
-                        LoggerBase.LogError("返回错误：", e);
+                        LogError("返回错误：", e);
                     }
                     return jarray;
                 }
@@ -337,7 +337,7 @@ namespace GlobalParams
                     }
                     // Failures from this call go to PrintLogger with no out parameter, so the
                     // error text is logged but not returned to the caller.
-                    PrintLogger.LogError("错误信息:" + strError, null);
+                    LogError("错误信息:" + strError, null);
                     return null;
                 }
             }
@@ -359,14 +359,14 @@ namespace GlobalParams
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("indexId", _indexId));
             // An empty path is passed as the endpoint, so this request goes to whatever
             // SendAuthenticatedRequest resolves for "" rather than to a named service.
-            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest("", jobject, out strError);
+            Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "", jobject, out strError);
 
             if (result != null)
             {
                 if (!this.IsFail(result.GetValue("Status")+""))
                 {
-                    string data = (string)JsonGZUtil.JsonDecode((string)result.GetValue("Data"), this._key, false);
-                    LoggerBase.LogInfo("data：" + data, null);
+                    string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
+                    LogInfo("data：" + data, null);
                     try
                     {
                         // The reply data must be a top-level JSON array; if it is an object, the
@@ -376,7 +376,7 @@ namespace GlobalParams
                     }
                     catch (Exception e)
                     {
-                        LoggerBase.LogError("返回错误：", e);
+                        LogError("返回错误：", e);
                         return null;
                     }
                 }
@@ -386,7 +386,7 @@ namespace GlobalParams
                     {
                         strError = (string)result.GetValue("Message");
                     }
-                    PrintLogger.LogError("错误信息:" + strError, null);
+                    LogError("错误信息:" + strError, null);
                     return null;
                 }
             }

@@ -53,11 +53,11 @@ namespace GlobalParams
 
             // Decryption runs outside the try block, so a failure to decrypt propagates to the
             // caller instead of returning null.
-            string strRexScrect = (string)JsonHelper.DecMakeJsonStr((string)jobjRex[GlobalParams.ParamName.KeyData], _key);
+            string strRexScrect = (string)DecryptAes((string)jobjRex[GlobalParams.ParamName.KeyData], _key, false);
 
             // The full decrypted payload is written to the debug log before parsing, so a parse
             // failure can be traced from the logged text.
-            DebugHelper.WriteLog(ParamName.KeyDecryptData + strRexScrect);
+            LogInfo(ParamName.KeyDecryptData + strRexScrect, null);
 
             JArray jArrayReturn;
             try
@@ -65,11 +65,11 @@ namespace GlobalParams
                 // Unlike the terminal list, the employee payload is expected to be a bare JSON
                 // array; a payload that decodes to an object makes this cast throw, and the method
                 // returns null.
-                jArrayReturn = (JArray)JsonHelper.DecJsonStr(strRexScrect);
+                jArrayReturn = (JArray)DeserializeJson(strRexScrect);
             }
             catch (Exception e)
             {
-                WriteLogEx(ParamName.KeyErrStart, e);
+                LogError(ParamName.KeyErrStart, e);
                 jArrayReturn = null;
             }
 
@@ -117,9 +117,9 @@ namespace GlobalParams
                 return null;
             }
 
-            string strRexScrect = (string)JsonHelper.DecMakeJsonStr((string)jobjRex[GlobalParams.ParamName.KeyData], _key);
+            string strRexScrect = (string)DecryptAes((string)jobjRex[GlobalParams.ParamName.KeyData], _key, false);
 
-            DebugHelper.WriteLog("获取商户终端列表解密数据：" + strRexScrect);
+            LogInfo("获取商户终端列表解密数据：" + strRexScrect, null);
 
             JArray jArrayReturn;
             try
@@ -131,7 +131,7 @@ namespace GlobalParams
             }
             catch (Exception e)
             {
-                WriteLogEx(ParamName.KeyErrStart, e);
+                LogError(ParamName.KeyErrStart, e);
                 jArrayReturn = null;
             }
 
@@ -166,9 +166,9 @@ namespace GlobalParams
                 return null;
             }
 
-            string strRexScrect = (string)JsonHelper.DecMakeJsonStr((string)jobjRex[GlobalParams.ParamName.KeyData], _key);
+            string strRexScrect = (string)DecryptAes((string)jobjRex[GlobalParams.ParamName.KeyData], _key, false);
 
-            DebugHelper.WriteLog("获取物联网状态解密数据：" + strRexScrect);
+            LogInfo("获取物联网状态解密数据：" + strRexScrect, null);
 
             JObject jObjstrRexScrect;
             try
@@ -177,7 +177,7 @@ namespace GlobalParams
             }
             catch (Exception e)
             {
-                WriteLogEx(ParamName.KeyErrStart, e);
+                LogError(ParamName.KeyErrStart, e);
                 jObjstrRexScrect = null;
             }
             return jObjstrRexScrect;
@@ -212,9 +212,9 @@ namespace GlobalParams
                 return null;
             }
 
-            string strRexScrect = (string)JsonHelper.DecMakeJsonStr((string)jobjRex[GlobalParams.ParamName.KeyData], _key);
+            string strRexScrect = (string)DecryptAes((string)jobjRex[GlobalParams.ParamName.KeyData], _key, false);
 
-            DebugHelper.WriteLog("获取物联网设备列表解密数据：" + strRexScrect);
+            LogInfo("获取物联网设备列表解密数据：" + strRexScrect, null);
 
             JObject jObjstrRexScrect;
             try
@@ -223,7 +223,7 @@ namespace GlobalParams
             }
             catch (Exception e)
             {
-                WriteLogEx(ParamName.KeyErrStart, e);
+                LogError(ParamName.KeyErrStart, e);
                 jObjstrRexScrect = null;
             }
             return jObjstrRexScrect;
@@ -263,9 +263,9 @@ namespace GlobalParams
                 return null;
             }
 
-            string strRexScrect = (string)JsonHelper.DecMakeJsonStr((string)jobjRex[GlobalParams.ParamName.KeyData], _key);
+            string strRexScrect = (string)DecryptAes((string)jobjRex[GlobalParams.ParamName.KeyData], _key, false);
 
-            DebugHelper.WriteLog("更新物联网状态解密数据：" + strRexScrect);
+            LogInfo("更新物联网状态解密数据：" + strRexScrect, null);
 
             JObject jObjstrRexScrect;
             try
@@ -274,7 +274,7 @@ namespace GlobalParams
             }
             catch (Exception e)
             {
-                WriteLogEx(ParamName.KeyErrStart, e);
+                LogError(ParamName.KeyErrStart, e);
                 jObjstrRexScrect = null;
             }
             return jObjstrRexScrect;
@@ -317,9 +317,9 @@ namespace GlobalParams
 
             // The payload is decrypted and logged but not parsed; a result code of 1 alone decides
             // success.
-            string strRexScrect = (string)JsonHelper.DecMakeJsonStr((string)jobjRex[GlobalParams.ParamName.KeyData], _key);
+            string strRexScrect = (string)DecryptAes((string)jobjRex[GlobalParams.ParamName.KeyData], _key, false);
 
-            DebugHelper.WriteLog("更新物联网设备列表解密数据：" + strRexScrect);
+            LogInfo("更新物联网设备列表解密数据：" + strRexScrect, null);
 
             // Success means the server accepted the list. The decrypted reply content does not
             // affect the returned value.

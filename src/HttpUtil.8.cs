@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
+using Welbeno;
+using LogFileHelper;
 
 namespace GlobalParams
 {

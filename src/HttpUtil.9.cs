@@ -52,7 +52,7 @@ namespace GlobalParams
 
         internal static object GetBaseKey(object util)
         {
-            return ((GlobalParams.HttpHelper.HttpUtilBase)util).GetKey();
+            return ((HttpUtil)util).GetKey();
         }
 
         internal static void SleepMilliseconds(int milliseconds)

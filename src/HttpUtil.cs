@@ -52,14 +52,14 @@ namespace GlobalParams
             try
             {
                 sw.Start();
-                string sessionFlag = RND(16);
-                byte[] aesKey = RSAHelper.Encrypt(sessionFlag, _pubKey);
+                string sessionFlag = (string)GetRandomChar(16);
+                byte[] aesKey = (byte[])CreateRsaEntry(sessionFlag, GetResources());
                 JObject paras = new JObject();
                 paras.Add(new JProperty("encryptData", Convert.ToBase64String(aesKey)));
                 string sessionIdInitRtn = RequestKey((string)GetSessionKey(GetAppContext()), paras);
                 if (string.IsNullOrEmpty(sessionIdInitRtn))
                 {
-                    WriteLog("key requestKey is empty", null);
+                    LogInfo("key requestKey is empty", null);
                     return _key;
                 }
                 paras = (JObject)JsonConvert.DeserializeObject(sessionIdInitRtn);
@@ -69,22 +69,22 @@ namespace GlobalParams
                     // The server echoes the session data encrypted under the 16-character flag
                     // sent in the RSA envelope; the key is our first 8 characters plus the
                     // server's characters 8 to 15, so neither side alone fixes all 16.
-                    string serverFlag = AesContentHelper.AESDecrypt((string)paras["info"]["sessionData"], sessionFlag, false);
+                    string serverFlag = (string)DecryptAes((string)paras["info"]["sessionData"], sessionFlag, false);
                     _key = sessionFlag.Substring(0, 8) + serverFlag.Substring(8, 8);
                 }
                 else
                 {
-                    WriteLog("key request fail " + sessionIdInitRtn, null);
+                    LogInfo("key request fail " + sessionIdInitRtn, null);
                 }
             }
             catch (Exception ex)
             {
-                WriteLog("key request exception ", ex);
+                LogInfo("key request exception ", ex);
             }
             finally
             {
                 sw.Stop();
-                WriteLog("getkey:" + sw.ElapsedMilliseconds + "ms", null);
+                LogInfo("getkey:" + sw.ElapsedMilliseconds + "ms", null);
             }
             return _key;
         }
@@ -157,7 +157,7 @@ namespace GlobalParams
             }
             catch (Exception ex)
             {
-                WriteLog("quest data Error: ", ex);
+                LogInfo("quest data Error: ", ex);
                 return null;
             }
         }
@@ -208,7 +208,7 @@ namespace GlobalParams
             }
             catch (Exception ex)
             {
-                WriteLog("quest data Error: ", ex);
+                LogInfo("quest data Error: ", ex);
                 return null;
             }
         }
@@ -243,7 +243,7 @@ namespace GlobalParams
                     // When errorDesc is missing but errorCode is present, the error text is itself
                     // encrypted with the session key, so this may call GetKey and open a new
                     // session while parsing.
-                    str = (string)((JObject)JsonConvert.DeserializeObject(AesContentHelper.AESDecrypt(encrypted, GetKey(), false)))["errorDesc"];
+                    str = (string)((JObject)JsonConvert.DeserializeObject((string)DecryptAes(encrypted, GetKey(), false)))["errorDesc"];
                 }
                 result = str;
             }
@@ -284,7 +284,7 @@ namespace GlobalParams
                 Thread.Sleep(100);
             }
             allSuccess = !string.IsNullOrEmpty(_key);
-            WriteLog("refresh key:" + allSuccess.ToString(), null);
+            LogInfo("refresh key:" + allSuccess.ToString(), null);
             return allSuccess;
         }
         /// <summary>
@@ -316,7 +316,7 @@ namespace GlobalParams
             }
             if (!string.IsNullOrEmpty(loginText))
             {
-                WriteLog("login:" + loginText + ",success:" + allSuccess.ToString() + msg, null);
+                LogInfo("login:" + loginText + ",success:" + allSuccess.ToString() + msg, null);
             }
             return allSuccess;
         }
