@@ -28,11 +28,11 @@ namespace GlobalParams
             if (result != null)
             {
                 // A non-failure Status is what gates decoding; "Data" is only read on this branch,
-                // so a failed reply never reaches JsonGZUtil.JsonDecode.
+                // so a failed reply is never decrypted.
                 if (!this.IsFail(result.GetValue("Status") + ""))
                 {
-                    // The payload arrives encoded under "Data" and has to go through
-                    // JsonGZUtil.JsonDecode with this._key before it can be parsed as JSON.
+                    // The payload arrives encoded under "Data" and has to be decrypted
+                    // with this._key before it can be parsed as JSON.
                     string data = (string)DecryptAes((string)result.GetValue("Data"), this._key, false);
                     LogInfo("data：" + data, null);
                     Newtonsoft.Json.Linq.JObject jObject;
@@ -300,7 +300,7 @@ namespace GlobalParams
             Newtonsoft.Json.Linq.JObject jobject = new Newtonsoft.Json.Linq.JObject();
             Newtonsoft.Json.Linq.JArray jarrayShop = new Newtonsoft.Json.Linq.JArray();
             // shopIds is sent as a one-element array holding only the current shop's id; this
-            // needs Globals.CurrentShop to be set before the call.
+            // needs GlobalMemory.ShopNumber to be set before the call.
             jarrayShop.Add(GlobalMemory.ShopNumber);
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("shopIds", jarrayShop));
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("openId", _openId));
@@ -335,7 +335,7 @@ namespace GlobalParams
                     {
                         strError = (string)result.GetValue("Message");
                     }
-                    // Failures from this call go to PrintLogger with no out parameter, so the
+                    // Failures from this call go to the error log with no out parameter, so the
                     // error text is logged but not returned to the caller.
                     LogError("错误信息:" + strError, null);
                     return null;
@@ -357,8 +357,8 @@ namespace GlobalParams
             string strError = "";
             Newtonsoft.Json.Linq.JObject jobject = new Newtonsoft.Json.Linq.JObject();
             jobject.Add(new Newtonsoft.Json.Linq.JProperty("indexId", _indexId));
-            // An empty path is passed as the endpoint, so this request goes to whatever
-            // SendAuthenticatedRequest resolves for "" rather than to a named service.
+            // An empty path is passed, so this request goes to the platform's base address
+            // rather than to a named service.
             Newtonsoft.Json.Linq.JObject result = this.SendAuthenticatedRequest(BaseUrl.Url + "", jobject, out strError);
 
             if (result != null)
