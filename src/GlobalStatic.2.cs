@@ -186,7 +186,7 @@ namespace GlobalParams
                     hotKeySlot01 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeysReceiveMoeny", string.Empty));
                     if (hotKeySlot01 == null)
                     {
-                        hotKeySlot01 = new M_HotKey(Keys.LMenu | Keys.F7);
+                        hotKeySlot01 = new M_HotKey(Keys.Alt | Keys.F7);
                         hotKeySlot01.Command = EnumCommand.FavourChannelGet;
                     }
                 }
@@ -210,7 +210,7 @@ namespace GlobalParams
 
                     if (hotKeySlot02 == null)
                     {
-                        hotKeySlot02 = new M_HotKey(Keys.LMenu | Keys.F1);
+                        hotKeySlot02 = new M_HotKey(Keys.Alt | Keys.F1);
                         hotKeySlot02.Command = EnumCommand.DayOrderDetail;
                     }
                 }
@@ -237,7 +237,7 @@ namespace GlobalParams
                     if (hotKeySlot03 == null)
                     {
                         // This default sets no Command, unlike most other hot keys.
-                        hotKeySlot03 = new M_HotKey(Keys.LMenu | Keys.F5);
+                        hotKeySlot03 = new M_HotKey(Keys.Alt | Keys.F5);
                     }
                 }
                 return hotKeySlot03;
@@ -260,7 +260,7 @@ namespace GlobalParams
                     if (hotKeySlot04 == null)
                     {
                         // This default sets no Command either.
-                        hotKeySlot04 = new M_HotKey(Keys.LMenu | Keys.M);
+                        hotKeySlot04 = new M_HotKey(Keys.Alt | Keys.M);
                     }
                 }
                 return hotKeySlot04;
@@ -282,7 +282,7 @@ namespace GlobalParams
                     hotKeySlot05 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyLockPort", string.Empty));
                     if (hotKeySlot05 == null)
                     {
-                        hotKeySlot05 = new M_HotKey(Keys.LMenu | Keys.Q);
+                        hotKeySlot05 = new M_HotKey(Keys.Alt | Keys.Q);
                         hotKeySlot05.Command = EnumCommand.LockFinish;
                     }
                 }
@@ -307,7 +307,7 @@ namespace GlobalParams
 
                     if (hotKeySlot06 == null)
                     {
-                        hotKeySlot06 = new M_HotKey(Keys.LMenu | Keys.E);
+                        hotKeySlot06 = new M_HotKey(Keys.Alt | Keys.E);
                         hotKeySlot06.Command = EnumCommand.TakeGoodsForm;
                     }
                 }
@@ -333,7 +333,7 @@ namespace GlobalParams
                     {
                         // Shares the ReceiveMoney command with KeyNumberTwo. CommandParam "Prev"
                         // tells the two keys apart.
-                        hotKeySlot07 = new M_HotKey(Keys.LMenu | Keys.Q);
+                        hotKeySlot07 = new M_HotKey(Keys.Alt | Keys.Q);
                         hotKeySlot07.Command = EnumCommand.ReceiveMoney;
                         hotKeySlot07.CommandParam = "Prev";
                     }
@@ -360,7 +360,7 @@ namespace GlobalParams
                     {
                         // Same command as KeyNumberOne. CommandParam "Next" selects the other
                         // direction.
-                        hotKeySlot08 = new M_HotKey(Keys.LMenu | Keys.W);
+                        hotKeySlot08 = new M_HotKey(Keys.Alt | Keys.W);
                         hotKeySlot08.Command = EnumCommand.ReceiveMoney;
                         hotKeySlot08.CommandParam = "Next";
                     }
@@ -384,7 +384,7 @@ namespace GlobalParams
                     hotKeySlot09 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyReFundPage", string.Empty));
                     if (hotKeySlot09 == null)
                     {
-                        hotKeySlot09 = new M_HotKey(Keys.LMenu | Keys.F4);
+                        hotKeySlot09 = new M_HotKey(Keys.Alt | Keys.F4);
                         hotKeySlot09.Command = EnumCommand.SaleCancelForm;
                     }
                 }
@@ -408,7 +408,7 @@ namespace GlobalParams
                     hotKeySlot10 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeySumPage", string.Empty));
                     if (hotKeySlot10 == null)
                     {
-                        hotKeySlot10 = new M_HotKey(Keys.LMenu | Keys.R);
+                        hotKeySlot10 = new M_HotKey(Keys.Alt | Keys.R);
                         hotKeySlot10.Command = EnumCommand.RecordForm;
                     }
                 }
@@ -431,7 +431,7 @@ namespace GlobalParams
                     hotKeySlot11 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyCloseForm", string.Empty));
                     if (hotKeySlot11 == null)
                     {
-                        hotKeySlot11 = new M_HotKey(Keys.LMenu | Keys.F12);
+                        hotKeySlot11 = new M_HotKey(Keys.Alt | Keys.F12);
                         hotKeySlot11.Command = EnumCommand.CloseBigFace;
                     }
                 }
@@ -455,7 +455,7 @@ namespace GlobalParams
                     hotKeySlot12 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyReceiveMoeny", string.Empty));
                     if (hotKeySlot12 == null)
                     {
-                        hotKeySlot12 = new M_HotKey(Keys.LMenu | Keys.R);
+                        hotKeySlot12 = new M_HotKey(Keys.Alt | Keys.R);
                         hotKeySlot12.Command = EnumCommand.ScanValue;
                     }
                 }

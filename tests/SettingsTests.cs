@@ -142,6 +142,9 @@ namespace GlobalParams.Tests
             GlobalStatic fresh = Restart();
             Assert.Equal("ControlKey+D", fresh.KeyOpenSet.GetHotKeyChar());
             Assert.Equal("17+87", fresh.KeyDetailPort.GetHotKeyCode());
+            Assert.Equal("Alt+F7", fresh.KeysReceiveMoeny.GetHotKeyChar());
+            Assert.Equal(KeyModifiers.Alt, fresh.KeysReceiveMoeny.KeyModifier);
+            Assert.Equal("Alt+F12", fresh.KeyCloseForm.GetHotKeyChar());
             Assert.Equal(EnumCommand.FavourChannelGet, fresh.KeysReceiveMoeny.Command);
             Assert.Equal("Prev", fresh.KeyNumberOne.CommandParam);
 
