@@ -21,7 +21,7 @@ namespace GlobalParams
         private string AccountStatus;
         private int CallState;
         private string DefaultTerminalId;
-        private string DateFormat;
+        private string DateFormat = "yyyy-MM-dd HH:mm:ss";
         private JObject RollData;
         private JArray RollList;
         private string PendingRoleId;

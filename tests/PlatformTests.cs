@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -178,10 +179,19 @@ namespace GlobalParams.Tests
             Assert.False(isContinueFind);
             Assert.Equal("订单不存在", error);
 
-            JObject list = http.QueryOrderList(Today, Tomorrow, 1, 500, out error, "", "");
-            Assert.Contains(orderNo, list["list"].Select(o => (string)o["tradeIndex"]));
-            list = http.QueryOrderList(Today, Tomorrow, 1, 500, out error, "COMPLETE", "");
-            Assert.DoesNotContain(orderNo, list["list"].Select(o => (string)o["tradeIndex"]));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB"); // writes the day first
+            try
+            {
+                JObject list = http.QueryOrderList(Today, Tomorrow, 1, 500, out error, "", "");
+                Assert.Contains(orderNo, list["list"].Select(o => (string)o["tradeIndex"]));
+                list = http.QueryOrderList(Today, Tomorrow, 1, 500, out error, "COMPLETE", "");
+                Assert.DoesNotContain(orderNo, list["list"].Select(o => (string)o["tradeIndex"]));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -570,6 +570,12 @@ namespace PlatformStub
             return DateTime.Parse((string)value, CultureInfo.CurrentCulture);
         }
 
+        // The client formats these dates with its DateFormat; any other layout is refused.
+        private static DateTime ExactDate(JToken value)
+        {
+            return DateTime.ParseExact((string)value, TimeFormat, CultureInfo.InvariantCulture);
+        }
+
         private IEnumerable<Order> Orders(Call c, DateTime start, DateTime end)
         {
             return _orders.Where(o => o.MerNo == c.Login.MerNo && o.Time >= start && o.Time <= end);
@@ -594,7 +600,7 @@ namespace PlatformStub
 
         private JObject OrderList(Call c)
         {
-            IEnumerable<Order> orders = Orders(c, Date(c.Body["orderDate_start"]), Date(c.Body["orderDate_end"]));
+            IEnumerable<Order> orders = Orders(c, ExactDate(c.Body["orderDate_start"]), ExactDate(c.Body["orderDate_end"]));
             if (c.Body["orderStatus"] != null)
             {
                 orders = orders.Where(o => c.Body["orderStatus"].Values<string>().Contains(o.Status));
@@ -610,7 +616,7 @@ namespace PlatformStub
         private JObject SumStatic(Call c)
         {
             string[] devices = c.Body[HFUploadInfo.platDeviceNoList].Values<string>().ToArray();
-            IEnumerable<Order> orders = Orders(c, Date(c.Body[HFUploadInfo.STARTTIME]), Date(c.Body[HFUploadInfo.ENDTIME]))
+            IEnumerable<Order> orders = Orders(c, ExactDate(c.Body[HFUploadInfo.STARTTIME]), ExactDate(c.Body[HFUploadInfo.ENDTIME]))
                 .Where(o => devices.Length == 0 || devices.Contains(o.TerminalId));
             JObject totals = Totals(orders);
             totals.Remove("orders");
@@ -689,14 +695,14 @@ namespace PlatformStub
         private JObject HandoverList(Call c)
         {
             string terminal = (string)c.Body["terminalInnerId"];
-            List<JObject> rows = Handovers(false, Date(c.Body["startDate"]), Date(c.Body["endDate"]))
+            List<JObject> rows = Handovers(false, ExactDate(c.Body["startDate"]), ExactDate(c.Body["endDate"]))
                 .Where(h => (string)h["merNo"] == c.Login.MerNo && (terminal == null || (string)h["terminalInnerId"] == terminal)).ToList();
             return Ok6(c, new JObject { ["total"] = rows.Count, ["list"] = Page(rows, c.Body["pageNo"], c.Body["pageSize"]) });
         }
 
         private JObject SuperHandoverList(Call c)
         {
-            List<JObject> rows = Handovers(true, Date(c.Body["startTime"]), Date(c.Body["endTime"]))
+            List<JObject> rows = Handovers(true, ExactDate(c.Body["startTime"]), ExactDate(c.Body["endTime"]))
                 .Where(h => (string)h["userInnerId"] == (string)c.Body["userInnerId"]).ToList();
             return Ok8(c, new JObject { ["total"] = rows.Count, ["list"] = Page(rows, c.Body["pageNo"], c.Body["pageSize"]) });
         }
