@@ -89,13 +89,13 @@ namespace GlobalParams
             if (((string)o) == "+".ToUpper())
                 o = "";
                         
-            // Enum.GetValues yields every Keys value in turn, so for names that share a value the
-            // first match in enum order is returned.
-            foreach (Keys k in Enum.GetValues(typeof(Keys)))
+            // Enum.GetNames yields every Keys name in turn, so each of the names that share a
+            // value (Return and Enter, Capital and CapsLock) finds that value.
+            foreach (string k in Enum.GetNames(typeof(Keys)))
             {
                 if (((string)(k.ToString()).ToUpper().Trim()) == ((string)o))
                 {
-                    Keys _k = k;
+                    Keys _k = (Keys)Enum.Parse(typeof(Keys), k);
                     return _k;
                 }
             }

@@ -130,9 +130,9 @@ namespace GlobalParams
                     if (tripleList.Count < 1)
                     {
                         //2018041 增加京东支付
-                        Tuple<string, string, string> wechatpay = new Tuple<string, string, string>("009", "代金券使用确认 - 提示：微信验券与云闪付验券请预留时间到活动后台进行操作。", @"^(28|89|[1][0-5])\d{16,18}$");
-                        Tuple<string, string, string> alipay = new Tuple<string, string, string>("002", "优惠券核销", @"^(28|89|[1][0-5])\d{16,18}$");
-                        Tuple<string, string, string> jdpay = new Tuple<string, string, string>("062", "工行卡优惠京东支付-已付款", @"^(28|89|[1][0-5])\d{16,18}$");
+                        Tuple<string, string, string> wechatpay = new Tuple<string, string, string>("009", "代金券使用确认 - 提示：微信验券与云闪付验券请预留时间到活动后台进行操作。", @"^[1][0-5]\d{16,18}$");
+                        Tuple<string, string, string> alipay = new Tuple<string, string, string>("002", "优惠券核销", @"^28\d{16,18}$");
+                        Tuple<string, string, string> jdpay = new Tuple<string, string, string>("062", "工行卡优惠京东支付-已付款", @"^89\d{16,18}$");
 
                         tripleList.Add(wechatpay);
                         tripleList.Add(alipay);
@@ -282,7 +282,7 @@ namespace GlobalParams
                     hotKeySlot05 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyLockPort", string.Empty));
                     if (hotKeySlot05 == null)
                     {
-                        hotKeySlot05 = new M_HotKey(Keys.Alt | Keys.Q);
+                        hotKeySlot05 = new M_HotKey(Keys.Alt | Keys.L);
                         hotKeySlot05.Command = EnumCommand.LockFinish;
                     }
                 }
@@ -455,7 +455,7 @@ namespace GlobalParams
                     hotKeySlot12 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyReceiveMoeny", string.Empty));
                     if (hotKeySlot12 == null)
                     {
-                        hotKeySlot12 = new M_HotKey(Keys.Alt | Keys.R);
+                        hotKeySlot12 = new M_HotKey(Keys.Alt | Keys.S);
                         hotKeySlot12.Command = EnumCommand.ScanValue;
                     }
                 }

@@ -188,8 +188,7 @@ namespace GlobalParams
             // RemoveAll drops all child entries and the node's own attributes, so the list fully
             // replaces what was stored.
             clTongyon.RemoveAll();
-            // Save is called only when the list has items; a null or empty list clears the node in
-            // memory without writing the file here.
+            // The file is saved on every call, so a null or empty list clears what was stored.
             if (lt != null && lt.Count > 0)
             {
                 foreach (var item in lt)
@@ -209,10 +208,9 @@ namespace GlobalParams
                     newNode.SetAttribute("enableHuitian", item.EnableHuitian ? "True" : "False");
 
                 }
-                primaryConfig.Save();
             }
-            // This log line is written on every call, whether or not anything was saved, and is
-            // prefixed with the process id.
+            primaryConfig.Save();
+            // This log line is written on every call and is prefixed with the process id.
             LogHelper.Log.Info(
                 System.Diagnostics.Process.GetCurrentProcess().Id +
                 ">------初始化<" + node + ">结束，执行插入操作完成！！！！！-------------", null);

@@ -42,9 +42,10 @@ namespace GlobalParams
                     Thread.Sleep(100);
                 }
                 lAction = "重新登录";
-                if (lAccess == 4)
+                if (w && lAccess == 4)
                 {
                     lRoleResult = null;
+                    s1 = 0;
                     while (s1 < 3)
                     {
                         lRoleResult = ChangeRollLogin(PendingRoleId, PendingGroupId, PendingMerNo, out s, out lNetErr);

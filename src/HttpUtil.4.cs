@@ -90,10 +90,10 @@ namespace GlobalParams
                 // The content is AES-decrypted with _key before parsing. If decryption or parsing
                 // throws, the catch returns WCXD instead of E, because the charge may still have
                 // gone through and needs a status query.
-                string contents = EncryptHelper.AESDecrypt(dic["content"].ToString(), _key, false);
-                LogHelper.Log.Warn("返回的详细数据的json" + contents);
                 try
                 {
+                    string contents = EncryptHelper.AESDecrypt(dic["content"].ToString(), _key, false);
+                    LogHelper.Log.Warn("返回的详细数据的json" + contents);
                     JObject arrayJson = JObject.Parse(contents);
                     _orderNo = arrayJson["tradeIndex"].ToStringNew();
                     _transIndex = arrayJson["payIndex"].ToStringNew();
@@ -193,8 +193,9 @@ namespace GlobalParams
             //请求后台      
             var url = ContextFactory.GetContext().GetRefundUrl();
             JObject dic = SendAuthenticatedRequest(url, body, out strError);
-            // Any exception while reading or decrypting the reply returns E. The finally block
-            // logs the end of the refund on every path.
+            // Any exception while reading or decrypting the reply is logged and returns WCXD, as
+            // the refund may have gone through. The finally block logs the end of the refund on
+            // every path.
             try
             {
                 // As with Pay, a null reply is reported as WCXD, which means the refund state is
@@ -224,7 +225,12 @@ namespace GlobalParams
                     return PayResult.E;
                 }
             }
-            catch { return PayResult.E; }
+            catch (Exception ex)
+            {
+                LogHelper.Log.Error("退款接口解析错误", ex);
+                strError = "接口请求异常";
+                return PayResult.WCXD;
+            }
             finally
             {
                 LogHelper.Log.Warn("退款结束");

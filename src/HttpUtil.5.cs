@@ -123,8 +123,9 @@ namespace GlobalParams
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                LogError("App_UPDATE接口", ex);
                 return null;
             }
             return jRet;

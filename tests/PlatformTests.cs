@@ -110,6 +110,17 @@ namespace GlobalParams.Tests
             Platform.Activated();
             Platform.Server.ExpireTokens();
             Assert.NotNull(http.GetUserRollListNew(out error));
+
+            // after a role switch, a login again that is refused keeps its refusal and switches no role
+            http = Platform.LoggedIn();
+            http.GetUserRollListNew(out error);
+            Assert.False(http.Login("cashier01", "wrong", out error, out netErr));
+            Assert.NotNull(http.ChangeRollLogin("R02", "G02", "M100002", out error, out netErr));
+            Platform.Server.ExpireTokens();
+            string orderNo, transIndex, operatorName;
+            SubTradeStatus status;
+            Assert.Equal(PayResult.E, http.Pay("280000000000000001", 1m, null, out orderNo, out transIndex, out error, out status, out operatorName));
+            Assert.Equal("用户名或密码错误", error);
         }
 
         [Fact]
@@ -154,6 +165,13 @@ namespace GlobalParams.Tests
             Assert.Equal("退款金额超过可退金额", error);
             Assert.Equal(PayResult.E, http.RefundMoney(1.00m, "P-unknown", "", out refundNo, out error));
             Assert.Equal("订单不存在", error);
+
+            // accepted, but the reply's content is missing: the state is unknown, not failed
+            Platform.Server.DropNextContent();
+            Assert.Equal(PayResult.WCXD, http.Pay("280000000000000001", 2m, null, out orderNo, out transIndex, out error, out status, out operatorName));
+            orderNo = PayOrder(http, 2m);
+            Platform.Server.DropNextContent();
+            Assert.Equal(PayResult.WCXD, http.RefundMoney(1.00m, orderNo, "", out refundNo, out error));
         }
 
         [Fact]

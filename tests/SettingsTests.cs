@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using M_Model;
 using Welbeno;
@@ -150,6 +151,8 @@ namespace GlobalParams.Tests
 
             var properties = typeof(GlobalStatic).GetProperties().Where(p => p.PropertyType == typeof(M_HotKey)).ToList();
             Assert.Equal(14, properties.Count);
+            // no two built-in defaults share a combination
+            Assert.Equal(14, properties.Select(p => ((M_HotKey)p.GetValue(fresh)).GetHotKeyCode()).Distinct().Count());
             for (int i = 0; i < properties.Count; i++)
             {
                 properties[i].SetValue(fresh, new M_HotKey(Keys.Shift | (Keys.A + i)) { CommandParam = "p" + i });
@@ -170,6 +173,9 @@ namespace GlobalParams.Tests
             Assert.Equal(new[] { "009", "002", "062" }, Restart().PayWayRegex.Select(t => t.Item1));
             Assert.Equal(3, ConfigFile().GetXmlNode("PayWayRegex").ChildNodes.Count);
             Assert.Equal(3, Restart().PayWayRegex.Count);
+            var defaults = Restart().PayWayRegex;
+            Assert.Equal(new[] { "009", "002", "062" }, new[] { "130000000000000001", "280000000000000001", "890000000000000001" }
+                .Select(code => Assert.Single(defaults, t => Regex.IsMatch(code, t.Item3)).Item1));
 
             ConfigXml config = ConfigFile();
             var node = config.GetOrCreateXmlNode("PayWayRegex");
@@ -219,6 +225,8 @@ namespace GlobalParams.Tests
             Assert.Equal("ControlKey+A", yunshanfu.KeyGroup.GetHotKeyChar());
             Assert.True(yunshanfu.EnableHuitian);
             Assert.NotNull(ConfigFile().GetXmlNode("ClearTable/UnionPay"));
+            settings.ClearTableWeChat = new List<M_ClearTable>();
+            Assert.Empty(Restart().ClearTableWeChat);
         }
 
         [Fact]

@@ -86,6 +86,7 @@ namespace PlatformStub
         private string _iotStatus = ParamValue.ValueIotCloseStatus;
         private JArray _iotDevices;
         private int _seq;
+        private bool _dropContent;
 
         public PlatformServer(string dir)
         {
@@ -155,7 +156,7 @@ namespace PlatformStub
             _listener.Close();
         }
 
-        #region 供测试模拟过期
+        #region 供测试模拟过期与残缺应答
 
         /// <summary>所有会话失效，下一请求得到“验权失败:会话ID无效;”</summary>
         public void ExpireSessions()
@@ -173,6 +174,12 @@ namespace PlatformStub
         public void ExpireOpenIds()
         {
             lock (_lock) _expiredOpenIds.UnionWith(_openIds.Keys);
+        }
+
+        /// <summary>下一笔带 content 的应答照常入账，但不带 content</summary>
+        public void DropNextContent()
+        {
+            lock (_lock) _dropContent = true;
         }
 
         #endregion
@@ -272,7 +279,12 @@ namespace PlatformStub
                     return new JObject { ["errorDesc"] = "TokenExpired" };
                 }
             }
-            return handler(call);
+            JObject reply = handler(call);
+            if (_dropContent && reply.Remove("content"))
+            {
+                _dropContent = false;
+            }
+            return reply;
         }
 
         /// <summary>
