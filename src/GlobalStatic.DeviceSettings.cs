@@ -23,21 +23,21 @@ namespace GlobalParams
             {
                 // Reread from config on every get. When the key is absent, the Ctrl+D default is
                 // returned but not written to config.
-                hotKeySlot13 = (M_Model.M_HotKey)primaryConfig.GetObjectByKey("KeyOpenSet");
-                if (hotKeySlot13 == null)
+                _keyOpenSet = (M_Model.M_HotKey)primaryConfig.GetObjectByKey("KeyOpenSet");
+                if (_keyOpenSet == null)
                 {
-                    hotKeySlot13 = new M_Model.M_HotKey()
+                    _keyOpenSet = new M_Model.M_HotKey()
                     {
                         KeyModifier = M_Model.KeyModifiers.Control,
                         RealKeyModifier = System.Windows.Forms.Keys.ControlKey,
                         Key = System.Windows.Forms.Keys.D
                     };
                 }
-                return hotKeySlot13;
+                return _keyOpenSet;
             }
             set
             {
-                hotKeySlot13 = value;
+                _keyOpenSet = value;
                 // The field keeps value itself, while config receives a new M_HotKey built from
                 // it.
                 primaryConfig.SetValueByKey("KeyOpenSet", new M_Model.M_HotKey(value));
@@ -53,21 +53,21 @@ namespace GlobalParams
             {
                 // Same pattern as KeyOpenSet, with Ctrl+W as the default that is returned but not
                 // saved.
-                hotKeySlot14 = (M_Model.M_HotKey)primaryConfig.GetObjectByKey("KeyDetailPort");
-                if (hotKeySlot14 == null)
+                _keyDetailPort = (M_Model.M_HotKey)primaryConfig.GetObjectByKey("KeyDetailPort");
+                if (_keyDetailPort == null)
                 {
-                    hotKeySlot14 = new M_Model.M_HotKey()
+                    _keyDetailPort = new M_Model.M_HotKey()
                     {
                         KeyModifier = M_Model.KeyModifiers.Control,
                         RealKeyModifier = System.Windows.Forms.Keys.ControlKey,
                         Key = System.Windows.Forms.Keys.W
                     };
                 }
-                return hotKeySlot14;
+                return _keyDetailPort;
             }
             set
             {
-                hotKeySlot14 = value;
+                _keyDetailPort = value;
                 primaryConfig.SetValueByKey("KeyDetailPort", new M_Model.M_HotKey(value));
             }
         }

@@ -172,25 +172,25 @@ namespace GlobalParams
             {
                 // The cache is updated together with the stored JSON, so later reads return this
                 // object without deserializing again.
-                hotKeySlot01 = value;
+                _keysReceiveMoeny = value;
                 primaryConfig.SetConfigValue("KeysReceiveMoeny", ObjectHelper.GetJson(value));
             }
             get
             {
 
-                if (hotKeySlot01 == null)
+                if (_keysReceiveMoeny == null)
                 {
                     // The hot key is read lazily and cached. If the stored JSON is empty or yields
                     // null, the built-in default is used. The default is only cached and is not
                     // written to the config, so the file gains an entry only through the setter.
-                    hotKeySlot01 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeysReceiveMoeny", string.Empty));
-                    if (hotKeySlot01 == null)
+                    _keysReceiveMoeny = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeysReceiveMoeny", string.Empty));
+                    if (_keysReceiveMoeny == null)
                     {
-                        hotKeySlot01 = new M_HotKey(Keys.Alt | Keys.F7);
-                        hotKeySlot01.Command = EnumCommand.FavourChannelGet;
+                        _keysReceiveMoeny = new M_HotKey(Keys.Alt | Keys.F7);
+                        _keysReceiveMoeny.Command = EnumCommand.FavourChannelGet;
                     }
                 }
-                return hotKeySlot01;
+                return _keysReceiveMoeny;
             }
         }
 
@@ -199,22 +199,22 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot02 = value;
+                _keysOrderDetail = value;
                 primaryConfig.SetConfigValue("KeysOrderDetail", ObjectHelper.GetJson(value));
             }
             get
             {
-                if (hotKeySlot02 == null)
+                if (_keysOrderDetail == null)
                 {
-                    hotKeySlot02 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeysOrderDetail", string.Empty));
+                    _keysOrderDetail = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeysOrderDetail", string.Empty));
 
-                    if (hotKeySlot02 == null)
+                    if (_keysOrderDetail == null)
                     {
-                        hotKeySlot02 = new M_HotKey(Keys.Alt | Keys.F1);
-                        hotKeySlot02.Command = EnumCommand.DayOrderDetail;
+                        _keysOrderDetail = new M_HotKey(Keys.Alt | Keys.F1);
+                        _keysOrderDetail.Command = EnumCommand.DayOrderDetail;
                     }
                 }
-                return hotKeySlot02;
+                return _keysOrderDetail;
             }
         }
 
@@ -225,22 +225,22 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot03 = value;
+                _keyJiaojieban = value;
                 primaryConfig.SetConfigValue("KeyJiaojieban", ObjectHelper.GetJson(value));
             }
 
             get
             {
-                if (hotKeySlot03 == null)
+                if (_keyJiaojieban == null)
                 {
-                    hotKeySlot03 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyJiaojieban", string.Empty));
-                    if (hotKeySlot03 == null)
+                    _keyJiaojieban = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyJiaojieban", string.Empty));
+                    if (_keyJiaojieban == null)
                     {
                         // This default sets no Command, unlike most other hot keys.
-                        hotKeySlot03 = new M_HotKey(Keys.Alt | Keys.F5);
+                        _keyJiaojieban = new M_HotKey(Keys.Alt | Keys.F5);
                     }
                 }
-                return hotKeySlot03;
+                return _keyJiaojieban;
             }
         }
 
@@ -249,21 +249,21 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot04 = value;
+                _keyHideShowKeyBoard = value;
                 primaryConfig.SetConfigValue("KeyHideShowKeyBoard", ObjectHelper.GetJson(value));
             }
             get
             {
-                if (hotKeySlot04 == null)
+                if (_keyHideShowKeyBoard == null)
                 {
-                    hotKeySlot04 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyHideShowKeyBoard", string.Empty));
-                    if (hotKeySlot04 == null)
+                    _keyHideShowKeyBoard = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyHideShowKeyBoard", string.Empty));
+                    if (_keyHideShowKeyBoard == null)
                     {
                         // This default sets no Command either.
-                        hotKeySlot04 = new M_HotKey(Keys.Alt | Keys.M);
+                        _keyHideShowKeyBoard = new M_HotKey(Keys.Alt | Keys.M);
                     }
                 }
-                return hotKeySlot04;
+                return _keyHideShowKeyBoard;
             }
         }
 
@@ -272,21 +272,21 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot05 = value;
+                _keyLockPort = value;
                 primaryConfig.SetConfigValue("KeyLockPort", ObjectHelper.GetJson(value));
             }
             get
             {
-                if (hotKeySlot05 == null)
+                if (_keyLockPort == null)
                 {
-                    hotKeySlot05 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyLockPort", string.Empty));
-                    if (hotKeySlot05 == null)
+                    _keyLockPort = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyLockPort", string.Empty));
+                    if (_keyLockPort == null)
                     {
-                        hotKeySlot05 = new M_HotKey(Keys.Alt | Keys.L);
-                        hotKeySlot05.Command = EnumCommand.LockFinish;
+                        _keyLockPort = new M_HotKey(Keys.Alt | Keys.L);
+                        _keyLockPort.Command = EnumCommand.LockFinish;
                     }
                 }
-                return hotKeySlot05;
+                return _keyLockPort;
             }
         }
 
@@ -295,23 +295,23 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot06 = value;
+                _keyOpenTool = value;
                 primaryConfig.SetConfigValue("KeyOpenTool", ObjectHelper.GetJson(value));
             }
             get
             {
 
-                if (hotKeySlot06 == null)
+                if (_keyOpenTool == null)
                 {
-                    hotKeySlot06 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyOpenTool", string.Empty));
+                    _keyOpenTool = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyOpenTool", string.Empty));
 
-                    if (hotKeySlot06 == null)
+                    if (_keyOpenTool == null)
                     {
-                        hotKeySlot06 = new M_HotKey(Keys.Alt | Keys.E);
-                        hotKeySlot06.Command = EnumCommand.TakeGoodsForm;
+                        _keyOpenTool = new M_HotKey(Keys.Alt | Keys.E);
+                        _keyOpenTool.Command = EnumCommand.TakeGoodsForm;
                     }
                 }
-                return hotKeySlot06;
+                return _keyOpenTool;
             }
         }
 
@@ -320,25 +320,25 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot07 = value;
+                _keyNumberOne = value;
                 primaryConfig.SetConfigValue("KeyNumberOne", ObjectHelper.GetJson(value));
             }
             get
             {
 
-                if (hotKeySlot07 == null)
+                if (_keyNumberOne == null)
                 {
-                    hotKeySlot07 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyNumberOne", string.Empty));
-                    if (hotKeySlot07 == null)
+                    _keyNumberOne = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyNumberOne", string.Empty));
+                    if (_keyNumberOne == null)
                     {
                         // Shares the ReceiveMoney command with KeyNumberTwo. CommandParam "Prev"
                         // tells the two keys apart.
-                        hotKeySlot07 = new M_HotKey(Keys.Alt | Keys.Q);
-                        hotKeySlot07.Command = EnumCommand.ReceiveMoney;
-                        hotKeySlot07.CommandParam = "Prev";
+                        _keyNumberOne = new M_HotKey(Keys.Alt | Keys.Q);
+                        _keyNumberOne.Command = EnumCommand.ReceiveMoney;
+                        _keyNumberOne.CommandParam = "Prev";
                     }
                 }
-                return hotKeySlot07;
+                return _keyNumberOne;
             }
         }
 
@@ -348,24 +348,24 @@ namespace GlobalParams
 
             set
             {
-                hotKeySlot08 = value;
+                _keyNumberTwo = value;
                 primaryConfig.SetConfigValue("KeyNumberTwo", ObjectHelper.GetJson(value));
             }
             get
             {
-                if (hotKeySlot08 == null)
+                if (_keyNumberTwo == null)
                 {
-                    hotKeySlot08 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyNumberTwo", string.Empty));
-                    if (hotKeySlot08 == null)
+                    _keyNumberTwo = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyNumberTwo", string.Empty));
+                    if (_keyNumberTwo == null)
                     {
                         // Same command as KeyNumberOne. CommandParam "Next" selects the other
                         // direction.
-                        hotKeySlot08 = new M_HotKey(Keys.Alt | Keys.W);
-                        hotKeySlot08.Command = EnumCommand.ReceiveMoney;
-                        hotKeySlot08.CommandParam = "Next";
+                        _keyNumberTwo = new M_HotKey(Keys.Alt | Keys.W);
+                        _keyNumberTwo.Command = EnumCommand.ReceiveMoney;
+                        _keyNumberTwo.CommandParam = "Next";
                     }
                 }
-                return hotKeySlot08;
+                return _keyNumberTwo;
             }
         }
 
@@ -374,21 +374,21 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot09 = value;
+                _keyReFundPage = value;
                 primaryConfig.SetConfigValue("KeyReFundPage", ObjectHelper.GetJson(value));
             }
             get
             {
-                if (hotKeySlot09 == null)
+                if (_keyReFundPage == null)
                 {
-                    hotKeySlot09 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyReFundPage", string.Empty));
-                    if (hotKeySlot09 == null)
+                    _keyReFundPage = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyReFundPage", string.Empty));
+                    if (_keyReFundPage == null)
                     {
-                        hotKeySlot09 = new M_HotKey(Keys.Alt | Keys.F4);
-                        hotKeySlot09.Command = EnumCommand.SaleCancelForm;
+                        _keyReFundPage = new M_HotKey(Keys.Alt | Keys.F4);
+                        _keyReFundPage.Command = EnumCommand.SaleCancelForm;
                     }
                 }
-                return hotKeySlot09;
+                return _keyReFundPage;
             }
         }
 
@@ -397,22 +397,22 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot10 = value;
+                _keySumPage = value;
                 primaryConfig.SetConfigValue("KeySumPage", ObjectHelper.GetJson(value));
             }
             get
             {
 
-                if (hotKeySlot10 == null)
+                if (_keySumPage == null)
                 {
-                    hotKeySlot10 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeySumPage", string.Empty));
-                    if (hotKeySlot10 == null)
+                    _keySumPage = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeySumPage", string.Empty));
+                    if (_keySumPage == null)
                     {
-                        hotKeySlot10 = new M_HotKey(Keys.Alt | Keys.R);
-                        hotKeySlot10.Command = EnumCommand.RecordForm;
+                        _keySumPage = new M_HotKey(Keys.Alt | Keys.R);
+                        _keySumPage.Command = EnumCommand.RecordForm;
                     }
                 }
-                return hotKeySlot10;
+                return _keySumPage;
             }
         }
 
@@ -421,21 +421,21 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot11 = value;
+                _keyCloseForm = value;
                 primaryConfig.SetConfigValue("KeyCloseForm", ObjectHelper.GetJson(value));
             }
             get
             {
-                if (hotKeySlot11 == null)
+                if (_keyCloseForm == null)
                 {
-                    hotKeySlot11 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyCloseForm", string.Empty));
-                    if (hotKeySlot11 == null)
+                    _keyCloseForm = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyCloseForm", string.Empty));
+                    if (_keyCloseForm == null)
                     {
-                        hotKeySlot11 = new M_HotKey(Keys.Alt | Keys.F12);
-                        hotKeySlot11.Command = EnumCommand.CloseBigFace;
+                        _keyCloseForm = new M_HotKey(Keys.Alt | Keys.F12);
+                        _keyCloseForm.Command = EnumCommand.CloseBigFace;
                     }
                 }
-                return hotKeySlot11;
+                return _keyCloseForm;
             }
         }
 
@@ -445,21 +445,21 @@ namespace GlobalParams
         {
             set
             {
-                hotKeySlot12 = value;
+                _keyReceiveMoeny = value;
                 primaryConfig.SetConfigValue("KeyReceiveMoeny", ObjectHelper.GetJson(value));
             }
             get
             {
-                if (hotKeySlot12 == null)
+                if (_keyReceiveMoeny == null)
                 {
-                    hotKeySlot12 = (M_HotKey)ObjectHelper.GetObject((string)primaryConfig.GetConfigValue("KeyReceiveMoeny", string.Empty));
-                    if (hotKeySlot12 == null)
+                    _keyReceiveMoeny = (M_HotKey)ObjectHelper.GetObject(primaryConfig.GetConfigValue("KeyReceiveMoeny", string.Empty));
+                    if (_keyReceiveMoeny == null)
                     {
-                        hotKeySlot12 = new M_HotKey(Keys.Alt | Keys.S);
-                        hotKeySlot12.Command = EnumCommand.ScanValue;
+                        _keyReceiveMoeny = new M_HotKey(Keys.Alt | Keys.S);
+                        _keyReceiveMoeny.Command = EnumCommand.ScanValue;
                     }
                 }
-                return hotKeySlot12;
+                return _keyReceiveMoeny;
             }
         }
     }
