@@ -211,26 +211,26 @@ namespace GlobalParams
         {
             get
             {
-                if (isEnabled)
+                if (_loadSoundSpeed)
                 {
-                    // Only while isEnabled is set is the speed reloaded from config and clamped to
+                    // Only while _loadSoundSpeed is set is the speed reloaded from config and clamped to
                     // -4..4. For example, a stored 7 reads as 4 and a stored -9 as -4. Otherwise
-                    // the last value held in retryCount is returned as it is.
-                    retryCount = primaryConfig.GetInt("SoundSpeed", 0);
-                    if (retryCount < -4)
-                        retryCount = -4;
-                    if (retryCount > 4)
-                        retryCount = 4;
-                    isEnabled = false;
+                    // the last value held in _soundSpeed is returned as it is.
+                    _soundSpeed = primaryConfig.GetInt("SoundSpeed", 0);
+                    if (_soundSpeed < -4)
+                        _soundSpeed = -4;
+                    if (_soundSpeed > 4)
+                        _soundSpeed = 4;
+                    _loadSoundSpeed = false;
                 }
 
-                return retryCount;
+                return _soundSpeed;
             }
             set
             {
                 // The setter keeps value unclamped in both the field and config, so an
-                // out-of-range speed is returned raw until a read with isEnabled set clamps it.
-                retryCount = value;
+                // out-of-range speed is returned raw until a read with _loadSoundSpeed set clamps it.
+                _soundSpeed = value;
                 primaryConfig.SetValueByKey("SoundSpeed", value);
             }
         }
@@ -603,7 +603,7 @@ namespace GlobalParams
         {
             get
             {
-                return (string)primaryConfig.GetValueByKey("SerailMoitorSRegex", configFilePath);
+                return (string)primaryConfig.GetValueByKey("SerailMoitorSRegex", _serailMoitorSRegexDefault);
             }
         }
 

@@ -33,11 +33,11 @@ namespace GlobalParams
             {
                 // Rectangle.Empty marks the cache as not yet loaded, so a stored rectangle of
                 // 0,0,0,0 is parsed again on every read instead of being cached.
-                if (screenBounds == Rectangle.Empty)
+                if (_parentBounds == Rectangle.Empty)
                 {
-                    screenBounds = ParseRectangle(primaryConfig.ValueGet("layout/formTextBox.Parent.Rectangle"));
+                    _parentBounds = ParseRectangle(primaryConfig.ValueGet("layout/formTextBox.Parent.Rectangle"));
                 }
-                return screenBounds;
+                return _parentBounds;
 
             }
 
@@ -45,7 +45,7 @@ namespace GlobalParams
             {
                 // The cache is updated before the config write so later reads return the new value
                 // without parsing.
-                screenBounds = value;
+                _parentBounds = value;
                 // Stored as "X,Y,Width,Height". For example, a rectangle at 10,20 sized 300x400
                 // becomes "10,20,300,400", and ParseRectangle must read the same order.
                 primaryConfig.ValueSet("layout/formTextBox.Parent.Rectangle",
@@ -157,12 +157,12 @@ namespace GlobalParams
         }
         #endregion
 
-        private List<M_Model.M_ClearTable> ParseClearTables(string n)
+        private List<M_Model.M_ClearTable> ParseClearTables(string path)
         {
             var ls = new List<M_Model.M_ClearTable>();
             // GetOrCreateXmlNode creates the node when it is absent, so a fresh config yields an
             // empty list rather than null.
-            var nodes = primaryConfig.GetOrCreateXmlNode(n).ChildNodes;
+            var nodes = primaryConfig.GetOrCreateXmlNode(path).ChildNodes;
             foreach (XmlNode node in nodes)
             {
                 // Every attribute except position is read through the indexer, which gives null
@@ -184,16 +184,16 @@ namespace GlobalParams
 
         private void SaveClearTables(List<M_Model.M_ClearTable> lt, string node)
         {
-            var clTongyon = primaryConfig.GetOrCreateXmlNode(node);
+            var tableNode = primaryConfig.GetOrCreateXmlNode(node);
             // RemoveAll drops all child entries and the node's own attributes, so the list fully
             // replaces what was stored.
-            clTongyon.RemoveAll();
+            tableNode.RemoveAll();
             // The file is saved on every call, so a null or empty list clears what was stored.
             if (lt != null && lt.Count > 0)
             {
                 foreach (var item in lt)
                 {
-                    var newNode = primaryConfig.CreateXmlNode(clTongyon, "add");
+                    var newNode = primaryConfig.CreateXmlNode(tableNode, "add");
                     newNode.SetAttribute("lableText", item.Index.ToString());
                     newNode.SetAttribute("waitTimeOut", item.TimeSpan.ToString());
                     newNode.SetAttribute("waitWay", item.Way.ToString());
@@ -222,19 +222,19 @@ namespace GlobalParams
             // until the list is assigned back through the setter.
             get
             {
-                if (clearTablesWeChat == null)
+                if (clearTablesGeneral == null)
                 {
-                    clearTablesWeChat = ParseClearTables("ClearTable/Tongyong");
+                    clearTablesGeneral = ParseClearTables("ClearTable/Tongyong");
                 }
 
-                return clearTablesWeChat;
+                return clearTablesGeneral;
             }
             set
             {
                 // The list is saved before the cache is replaced, so if saving throws, the cached
                 // list keeps its previous value.
                 SaveClearTables(value, "ClearTable/Tongyong");
-                clearTablesWeChat = value;
+                clearTablesGeneral = value;
             }
         }
 
@@ -242,17 +242,17 @@ namespace GlobalParams
         {
             get
             {
-                if (clearTablesGeneral == null)
+                if (clearTablesAlipay == null)
                 {
-                    clearTablesGeneral = ParseClearTables("ClearTable/Zhifubao");
+                    clearTablesAlipay = ParseClearTables("ClearTable/Zhifubao");
                 }
 
-                return clearTablesGeneral;
+                return clearTablesAlipay;
             }
             set
             {
                 SaveClearTables(value, "ClearTable/Zhifubao");
-                clearTablesGeneral = value;
+                clearTablesAlipay = value;
             }
         }
 
@@ -260,17 +260,17 @@ namespace GlobalParams
         {
             get
             {
-                if (clearTablesAlipay == null)
+                if (clearTablesWeChat == null)
                 {
-                    clearTablesAlipay = ParseClearTables("ClearTable/WeChat");
+                    clearTablesWeChat = ParseClearTables("ClearTable/WeChat");
                 }
 
-                return clearTablesAlipay;
+                return clearTablesWeChat;
             }
             set
             {
                 SaveClearTables(value, "ClearTable/WeChat");
-                clearTablesAlipay = value;
+                clearTablesWeChat = value;
             }
         }
 
@@ -388,36 +388,36 @@ namespace GlobalParams
             {
                 // An empty string counts as not loaded, so an empty template is looked up again on
                 // every read.
-                if (string.IsNullOrEmpty(fileSavePath))
+                if (string.IsNullOrEmpty(_refundMoneyTemplate))
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "refundMoneyTemplate");
                     if (FileExists(path))
                     {
-                        fileSavePath = (string)ReadFileText(path);
+                        _refundMoneyTemplate = (string)ReadFileText(path);
                     }
-                    if (string.IsNullOrEmpty(fileSavePath))
+                    if (string.IsNullOrEmpty(_refundMoneyTemplate))
                     {
                         // The default is written back so the file exists for editing; the \\\n
                         // sequences put a literal backslash before each line break.
-                        fileSavePath =
+                        _refundMoneyTemplate =
                         "你的微信尾号为{earphone}的号于{xpay-createtime}退款的{xpay-total_fee}元经已经通过微信原路进行退回，请注意查收\\\n再次感谢您的购买，我们会保持继续为您服务。\\\n点击<a href=\"{xpay-refreshUrl}\">此提示</a>手动校正余额。\"";
-                        WriteFileText(path, fileSavePath);
+                        WriteFileText(path, _refundMoneyTemplate);
                     }
                 }
 
 
-                return fileSavePath;
+                return _refundMoneyTemplate;
             }
             set
             {
                 // Compared with the cached text, not the file, so an external edit to the file is
                 // not detected here.
-                if (fileSavePath != value)
+                if (_refundMoneyTemplate != value)
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "refundMoneyTemplate");
                     // Assigning an empty string is stored, but the next get treats it as missing
                     // and writes the default back into the file.
-                    fileSavePath = value;
+                    _refundMoneyTemplate = value;
                     WriteFileText(path, value);
                 }
             }
@@ -431,34 +431,34 @@ namespace GlobalParams
         {
             get
             {
-                if (string.IsNullOrEmpty(pendingText))
+                if (string.IsNullOrEmpty(_paySuccessTemplate))
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "PaySuccessTemplate");
                     if (FileExists(path))
                     {
-                        pendingText = (string)ReadFileText(path);
+                        _paySuccessTemplate = (string)ReadFileText(path);
                     }
-                    if (string.IsNullOrEmpty(pendingText))
+                    if (string.IsNullOrEmpty(_paySuccessTemplate))
                     {
-                        pendingText =
+                        _paySuccessTemplate =
                         "交易时间：{xpay-createtime}<br />" +
                         "设备尾号：{earphone}<br />" +
                         "经作支付完成，请等待服务器再次核实!<br />" +
                         "备注信息：{xpay-remark}<br />" +
                         "刷新请<a href=\"{xpay-refreshUrl}\">点击此处</a>!";
-                        WriteFileText(path, pendingText);
+                        WriteFileText(path, _paySuccessTemplate);
                     }
                 }
 
 
-                return pendingText;
+                return _paySuccessTemplate;
             }
             set
             {
-                if (pendingText != value)
+                if (_paySuccessTemplate != value)
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "PaySuccessTemplate");
-                    pendingText = value;
+                    _paySuccessTemplate = value;
                     WriteFileText(path, value);
                 }
             }
@@ -472,30 +472,30 @@ namespace GlobalParams
         {
             get
             {
-                if (string.IsNullOrEmpty(ocrTemplate))
+                if (string.IsNullOrEmpty(_shiftTemplate))
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "shiftTemplate");
                     if (FileExists(path))
                     {
-                        ocrTemplate = (string)ReadFileText(path);
+                        _shiftTemplate = (string)ReadFileText(path);
                     }
-                    if (string.IsNullOrEmpty(ocrTemplate))
+                    if (string.IsNullOrEmpty(_shiftTemplate))
                     {
                         // The doubled braces around inputname are kept as written in the default.
-                        ocrTemplate = "交班Json格式:{<br />\"title\":\"交班日志(设备编号:{earphone})\",<br />\"moren\":\"{{inputname}}交班打印成功\",<br />\"id\":54}";
-                        WriteFileText(path, ocrTemplate);
+                        _shiftTemplate = "交班Json格式:{<br />\"title\":\"交班日志(设备编号:{earphone})\",<br />\"moren\":\"{{inputname}}交班打印成功\",<br />\"id\":54}";
+                        WriteFileText(path, _shiftTemplate);
                     }
                 }
 
 
-                return ocrTemplate;
+                return _shiftTemplate;
             }
             set
             {
-                if (ocrTemplate != value)
+                if (_shiftTemplate != value)
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "shiftTemplate");
-                    ocrTemplate = value;
+                    _shiftTemplate = value;
                     WriteFileText(path, value);
                 }
             }
@@ -508,31 +508,31 @@ namespace GlobalParams
         {
             get
             {
-                if (string.IsNullOrEmpty(printerTemplate))
+                if (string.IsNullOrEmpty(_shiftTemplateDetails))
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "shiftTemplateDetails");
                     if (FileExists(path))
                     {
-                        printerTemplate = (string)ReadFileText(path);
+                        _shiftTemplateDetails = (string)ReadFileText(path);
                     }
-                    if (string.IsNullOrEmpty(printerTemplate))
+                    if (string.IsNullOrEmpty(_shiftTemplateDetails))
                     {
                         // Because this default is empty, the cache never fills, and each get
                         // checks the file and rewrites it empty when it has no text.
-                        printerTemplate = "";
-                        WriteFileText(path, printerTemplate);
+                        _shiftTemplateDetails = "";
+                        WriteFileText(path, _shiftTemplateDetails);
                     }
                 }
 
 
-                return printerTemplate;
+                return _shiftTemplateDetails;
             }
             set
             {
-                if (printerTemplate != value)
+                if (_shiftTemplateDetails != value)
                 {
                     var path = (string)CombinePaths(GetPrinterTemplatePath(), "shiftTemplateDetails");
-                    printerTemplate = value;
+                    _shiftTemplateDetails = value;
                     WriteFileText(path, value);
                 }
             }

@@ -107,11 +107,11 @@ namespace GlobalParams
         {
             get
             {
-                // The list is built on the first read and cached in tripleList. Later reads return
+                // The list is built on the first read and cached in _payWayRegex. Later reads return
                 // the same instance without looking at the XML again.
-                if (tripleList == null)
+                if (_payWayRegex == null)
                 {
-                    tripleList = new List<Tuple<string, string, string>>();
+                    _payWayRegex = new List<Tuple<string, string, string>>();
                     var node = primaryConfig.GetOrCreateXmlNode("PayWayRegex");
                     if (node != null)
                     {
@@ -122,21 +122,21 @@ namespace GlobalParams
                             // and BarCodeRegex attributes. A missing attribute, or a comment or
                             // text node, makes this indexer return null and the read throws. Tuple
                             // order is (PayWayCode, node text, BarCodeRegex).
-                            tripleList.Add(new Tuple<string, string, string>(item.Attributes["PayWayCode"].InnerText, item.InnerText, item.Attributes["BarCodeRegex"].InnerText));
+                            _payWayRegex.Add(new Tuple<string, string, string>(item.Attributes["PayWayCode"].InnerText, item.InnerText, item.Attributes["BarCodeRegex"].InnerText));
                         }
                     }
                     // Defaults are added only when the node has no children, so a config that
                     // lists even one pay way keeps only what it lists.
-                    if (tripleList.Count < 1)
+                    if (_payWayRegex.Count < 1)
                     {
                         //2018041 增加京东支付
                         Tuple<string, string, string> wechatpay = new Tuple<string, string, string>("009", "代金券使用确认 - 提示：微信验券与云闪付验券请预留时间到活动后台进行操作。", @"^[1][0-5]\d{16,18}$");
                         Tuple<string, string, string> alipay = new Tuple<string, string, string>("002", "优惠券核销", @"^28\d{16,18}$");
                         Tuple<string, string, string> jdpay = new Tuple<string, string, string>("062", "工行卡优惠京东支付-已付款", @"^89\d{16,18}$");
 
-                        tripleList.Add(wechatpay);
-                        tripleList.Add(alipay);
-                        tripleList.Add(jdpay);
+                        _payWayRegex.Add(wechatpay);
+                        _payWayRegex.Add(alipay);
+                        _payWayRegex.Add(jdpay);
 
                         // The node text and attributes mirror the tuple fields, so the next run
                         // reads these defaults back from the file instead of rebuilding them.
@@ -161,7 +161,7 @@ namespace GlobalParams
                         LogHelper.Log.Info("进程" + Process.GetCurrentProcess().Id + " xml未配置初始化“PayWayRegex”节点，程序默认创建内置参数");
                     }
                 }
-                return tripleList;
+                return _payWayRegex;
             }
         }
 

@@ -13,7 +13,7 @@ namespace GlobalParams
         private System.Drawing.Point _startPoint = System.Drawing.Point.Empty;
         private System.Drawing.Point _moneyReceivePoint = System.Drawing.Point.Empty;
         private string _userPWD;
-        private System.Collections.Generic.List<System.Tuple<string, string, string>> tripleList;
+        private System.Collections.Generic.List<System.Tuple<string, string, string>> _payWayRegex;
         private M_Model.M_HotKey _keyReceiveMoeny;
         private M_Model.M_HotKey _keyCloseForm;
         private M_Model.M_HotKey _keyOpenSet;
@@ -31,13 +31,13 @@ namespace GlobalParams
         private M_Model.M_HotKey _keyPrevious;
         private M_Model.M_HotKey _keyNext;
         private System.Collections.Generic.List<M_Model.M_HotKey_Map> hotKeyMaps;
-        private int retryCount;
-        private bool isEnabled = true;
+        private int _soundSpeed;
+        private bool _loadSoundSpeed = true;
         private System.Text.Encoding printerEncoding;
         private string _defaultName = "DEFAULT_NAME";
         private System.Drawing.Point lastPoint = System.Drawing.Point.Empty;
         private System.Drawing.Rectangle formBounds = System.Drawing.Rectangle.Empty;
-        private System.Drawing.Rectangle screenBounds = System.Drawing.Rectangle.Empty;
+        private System.Drawing.Rectangle _parentBounds = System.Drawing.Rectangle.Empty;
         private System.Collections.Generic.List<M_Model.M_ClearTable> clearTablesWeChat;
         private System.Collections.Generic.List<M_Model.M_ClearTable> clearTablesGeneral;
         private System.Collections.Generic.List<M_Model.M_ClearTable> clearTablesAlipay;
@@ -59,11 +59,11 @@ namespace GlobalParams
         private M_Model.M_ScanCodeKey_Map _scanCodeKeyMap;
         private int _intIndex;
         private bool _isActive = true;
-        private string fileSavePath;
-        private string pendingText;
-        private string ocrTemplate;
-        private string printerTemplate;
-        private string configFilePath;
+        private string _refundMoneyTemplate;
+        private string _paySuccessTemplate;
+        private string _shiftTemplate;
+        private string _shiftTemplateDetails;
+        private string _serailMoitorSRegexDefault;
 
         #endregion
 
