@@ -12,82 +12,82 @@ namespace GlobalParams
     /// </summary>
     public partial class HttpUtil : HttpUtilBase
     {
-        private bool TryAutoLogin(string o, out string s)
+        private bool TryAutoLogin(string err, out string msg)
         {
-            s = "";
+            msg = "";
             string lCode = "";
-            int s1 = 0;
-            bool w = false;
+            int num = 0;
+            bool allSuccess = false;
             bool lNetErr = false;
             string lAction = "";
             string lDetail = "";
             int lAccess = 0;
             JObject lRoleResult = null;
-            if (o != "TokenExpired" && o != "TokenInvalid" && o != "Relogin")
+            if (err != "TokenExpired" && err != "TokenInvalid" && err != "Relogin")
             {
-                return w;
+                return allSuccess;
             }
-            s1 = 0;
+            num = 0;
             if (GetLoginType(GetGlobalStatic()) == 0)
             {
                 lAccess = CallState;
-                while (s1 < 3)
+                while (num < 3)
                 {
-                    w = Login(UserName, Credential, out s, out lNetErr);
+                    allSuccess = Login(UserName, Credential, out msg, out lNetErr);
                     if (!lNetErr)
                     {
                         break;
                     }
-                    s1 = s1 + 1;
+                    num = num + 1;
                     Thread.Sleep(100);
                 }
                 lAction = "重新登录";
-                if (w && lAccess == 4)
+                if (allSuccess && lAccess == 4)
                 {
                     lRoleResult = null;
-                    s1 = 0;
-                    while (s1 < 3)
+                    num = 0;
+                    while (num < 3)
                     {
-                        lRoleResult = ChangeRollLogin(PendingRoleId, PendingGroupId, PendingMerNo, out s, out lNetErr);
+                        lRoleResult = ChangeRollLogin(PendingRoleId, PendingGroupId, PendingMerNo, out msg, out lNetErr);
                         if (!lNetErr)
                         {
                             break;
                         }
-                        s1 = s1 + 1;
+                        num = num + 1;
                         Thread.Sleep(100);
                     }
                     lAction = lAction + "并切换角色";
-                    w = lRoleResult != null;
+                    allSuccess = lRoleResult != null;
                 }
             }
             else if (GetLoginType(GetGlobalStatic()) == 1)
             {
-                while (s1 < 3)
+                while (num < 3)
                 {
-                    w = ActivationLogin(UserName, Credential, out lCode, out s, out lNetErr);
+                    allSuccess = ActivationLogin(UserName, Credential, out lCode, out msg, out lNetErr);
                     if (!lNetErr)
                     {
                         break;
                     }
-                    s1 = s1 + 1;
+                    num = num + 1;
                     Thread.Sleep(100);
                 }
                 lAction = "重新激活登录";
             }
-            if (w)
+            if (allSuccess)
             {
                 lDetail = "";
             }
             else
             {
-                lDetail = "，错误码：" + lCode + "，错误信息：" + s;
+                lDetail = "，错误码：" + lCode + "，错误信息：" + msg;
             }
             if (string.IsNullOrEmpty(lAction))
             {
-                return w;
+                return allSuccess;
             }
-            LogInfo(string.Concat(new string[] { "自动", lAction, "，结果：", w.ToString(), lDetail }), null);
-            return w;
+            LogInfo(string.Concat(new string[] { "自动", lAction, "，结果：", allSuccess.ToString(), lDetail }), null);
+            return allSuccess;
         }
 
         public bool Login(string userID, string password, out string strError, out bool netErr)
@@ -108,48 +108,48 @@ namespace GlobalParams
                     return false;
                 }
                 UserName = userID; Credential = password;
-                JObject w = new JObject();
-                w.Add(new JProperty("loginName", userID));
-                w.Add(new JProperty("userPassword",ComputeMd5Hex(password)));
-                w.Add(new JProperty("userName", ReadStoredKey()));
-                w.Add(new JProperty("accessMode", 15));
+                JObject paras = new JObject();
+                paras.Add(new JProperty("loginName", userID));
+                paras.Add(new JProperty("userPassword",ComputeMd5Hex(password)));
+                paras.Add(new JProperty("userName", ReadStoredKey()));
+                paras.Add(new JProperty("accessMode", 15));
                 RemoveHeader("X-AUTH-TOKEN");
                 RemoveHeader("deviceno");
                 RemoveHeader("userName");
                 AddHeader("stamp", GetPhoneModel());
                 AddHeader("deviceType", "logShowDevice");
                 AddHeader("appClientToken", "APP_CLIENT_TOKEN_PLACEHOLDER");
-                JObject r = SendRequestWithFallback(GetURL("hbcommon") + "/" + "ydClient/login", w);
-                if (r == null)
+                JObject ret = SendRequestWithFallback(GetURL("hbcommon") + "/" + "ydClient/login", paras);
+                if (ret == null)
                 {
                     netErr = true;
                     strError = "请求异常";
                     return false;
                 }
-                string code = (string)r["code"];
-                string defCode = (string)r["defCode"];
+                string code = (string)ret["code"];
+                string defCode = (string)ret["defCode"];
                 if (code == "00000" && defCode == "000000")
                 {
-                    JObject j = JObject.Parse((string)DecryptAes((string)r["data"], _key, false));
-                    _token = (string)j["X-AUTH-TOKEN"];
-                    _openId = (string)j["openId"];
-                    _indexId = (string)j["indexId"];
-                    AccountStatus = (string)j["graYID"];
+                    JObject loginData = JObject.Parse((string)DecryptAes((string)ret["data"], _key, false));
+                    _token = (string)loginData["X-AUTH-TOKEN"];
+                    _openId = (string)loginData["openId"];
+                    _indexId = (string)loginData["indexId"];
+                    AccountStatus = (string)loginData["graYID"];
                     AddHeader("X-AUTH-TOKEN", _token);
                     AddHeader("indexId", _indexId);
                     AddHeader("openId", _openId);
-                    string g = j["expiredMSG"] == null ? "-1" : j["expiredMSG"].ToString();
+                    string expiredMsg = loginData["expiredMSG"] == null ? "-1" : loginData["expiredMSG"].ToString();
                     if (AccountStatus == "1")
                     {
                         strError = "您已登录，请重新登录";
                         return false;
                     }
-                    SetExpiredMsg(GetGlobalStatic(), g);
+                    SetExpiredMsg(GetGlobalStatic(), expiredMsg);
                     return true;
                 }
                 else
                 {
-                    strError = (string)r["sysDesc"];
+                    strError = (string)ret["sysDesc"];
                     return false;
                 }
             }
@@ -181,28 +181,28 @@ namespace GlobalParams
                     strError = "客户端加密认证信息有误";
                     return false;
                 }
-                JObject w = new JObject();
-                w.Add(new JProperty("deviceno", activateCode));
-                w.Add(new JProperty("userName", userID));
+                JObject paras = new JObject();
+                paras.Add(new JProperty("deviceno", activateCode));
+                paras.Add(new JProperty("userName", userID));
                 RemoveHeader("X-AUTH-TOKEN");
                 AddHeader("stamp", GetPhoneModel());
                 AddHeader("deviceType", "logShowDevice");
                 AddHeader("deviceno", activateCode);
                 AddHeader("userName", userID);
                 AddHeader("appClientToken", "APP_CLIENT_TOKEN_PLACEHOLDER");
-                JObject r = SendRequestWithFallback(GetURL("hbcommon") + "/" + "ydClient/activate_nologin", w);
-                if (r == null)
+                JObject ret = SendRequestWithFallback(GetURL("hbcommon") + "/" + "ydClient/activate_nologin", paras);
+                if (ret == null)
                 {
                     strError = "请求异常";
                     return false;
                 }
-                if ("00000" == (string)r["code"] && "000000" == (string)r["defCode"])
+                if ("00000" == (string)ret["code"] && "000000" == (string)ret["defCode"])
                 {
                     return true;
                 }
                 else
                 {
-                    strError = (string)r["sysDesc"];
+                    strError = (string)ret["sysDesc"];
                     return false;
                 }
             }
@@ -237,10 +237,10 @@ namespace GlobalParams
                     return false;
                 }
                 UserName = userID; Credential = activateCode;
-                JObject w = new JObject();
-                w.Add(new JProperty("deviceno", activateCode));
-                w.Add(new JProperty("userName", userID));
-                w.Add(new JProperty("accessMode", 14));
+                JObject paras = new JObject();
+                paras.Add(new JProperty("deviceno", activateCode));
+                paras.Add(new JProperty("userName", userID));
+                paras.Add(new JProperty("accessMode", 14));
                 RemoveHeader("X-AUTH-TOKEN");
                 RemoveHeader("indexId");
                 RemoveHeader("openId");
@@ -249,55 +249,47 @@ namespace GlobalParams
                 AddHeader("deviceno", activateCode);
                 AddHeader("userName", userID);
                 AddHeader("appClientToken", "APP_CLIENT_TOKEN_PLACEHOLDER");
-                JObject r = SendRequestWithFallback(GetURL("hbcommon") + "/" + "ydClient/login", w);
-                if (r == null)
+                JObject ret = SendRequestWithFallback(GetURL("hbcommon") + "/" + "ydClient/login", paras);
+                if (ret == null)
                 {
                     netErr = true;
                     strError = "请求异常";
                     return false;
                 }
-                code = (string)r["code"];
-                if ("00000" == code && "000000" == (string)r["defCode"])
+                code = (string)ret["code"];
+                if ("00000" == code && "000000" == (string)ret["defCode"])
                 {
-                    JObject j = JObject.Parse((string)DecryptAes((string)r["data"], _key, false));
-                    _token = (string)j["X-AUTH-TOKEN"];
-                    _openId = (string)j["openId"];
-                    _indexId = (string)j["indexId"];
-                    AccountStatus = (string)j["graYID"];
-                    DefaultTerminalId = (string)j["iaConID"];
+                    JObject loginData = JObject.Parse((string)DecryptAes((string)ret["data"], _key, false));
+                    _token = (string)loginData["X-AUTH-TOKEN"];
+                    _openId = (string)loginData["openId"];
+                    _indexId = (string)loginData["indexId"];
+                    AccountStatus = (string)loginData["graYID"];
+                    DefaultTerminalId = (string)loginData["iaConID"];
                     AddHeader("X-AUTH-TOKEN", _token);
                     AddHeader("indexId", _indexId);
                     AddHeader("openId", _openId);
-                    string g = j["expiredMSG"] == null ? "-1" : j["expiredMSG"].ToString();
+                    string expiredMsg = loginData["expiredMSG"] == null ? "-1" : loginData["expiredMSG"].ToString();
                     if (AccountStatus == "1")
                     {
                         strError = "您已登录，请重新登录";
                         return false;
                     }
-                    SetPorExp((string)j["serviceExpiredDays"]);
-                    SetExpiredMsg(GetGlobalStatic(), g);
-                    object lGlobal = GetGlobalStatic();
-                    string lServicePassword = (string)j["updateServicePassword"];
-                    ServicePassword = lServicePassword;
-                    SetServicePassword(lGlobal, lServicePassword);
-                    object lGlobalValidate = GetGlobalStatic();
-                    string lValidate = (string)j["passwordValidate"];
-                    PasswordValidate = lValidate;
-                    SetPasswordValidate(lGlobalValidate, lValidate);
-                    object lGlobalSetting = GetGlobalStatic();
-                    object lConfig = GetGlobalStatic();
-                    string lTerminalSetting = (string)j["terminalSetting"];
-                    SetTerminalSetting(lConfig, lTerminalSetting);
-                    SetTerminalSetting(lGlobalSetting, lTerminalSetting);
+                    SetPorExp((string)loginData["serviceExpiredDays"]);
+                    SetExpiredMsg(GetGlobalStatic(), expiredMsg);
+                    ServicePassword = (string)loginData["updateServicePassword"];
+                    SetServicePassword(GetGlobalStatic(), ServicePassword);
+                    PasswordValidate = (string)loginData["passwordValidate"];
+                    SetPasswordValidate(GetGlobalStatic(), PasswordValidate);
+                    SetTerminalSetting(GetGlobalStatic(), (string)loginData["terminalSetting"]);
                     IsRefreshToken = true;
                     return true;
                 }
-                code = (string)r["ifcode"];
+                code = (string)ret["ifcode"];
                 if (string.IsNullOrEmpty(code))
                 {
-                    code = (string)r["code"];
+                    code = (string)ret["code"];
                 }
-                strError = (string)r["sysDesc"];
+                strError = (string)ret["sysDesc"];
                 return false;
             }
             catch (Exception e)
