@@ -33,7 +33,7 @@ namespace GlobalParams
         /// Indexer assignment replaces any value already stored under the key. AddJsonProperty
         /// instead throws ArgumentException on a duplicate name.
         /// </summary>
-        internal static void Amay5ve23jLjyOTsrJC(object target, object key, object value)
+        internal static void SetJsonProperty(object target, object key, object value)
         {
             ((JObject)target)[(string)key] = (JToken)value;
         }

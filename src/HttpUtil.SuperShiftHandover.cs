@@ -17,7 +17,7 @@ namespace GlobalParams
             instance = new HttpUtil();
         }
 
-        #region 新建随机设备码
+        #region 超级交接班·交班前
 
         /// <summary>
         /// Prepares a shift handover for the given terminals and returns the decrypted server
