@@ -65,8 +65,7 @@ namespace GlobalParams
             
             foreach (string item in str.Split(new string[] { "+","," }, StringSplitOptions.RemoveEmptyEntries))
             {
-                Keys _k = GetKey(item);
-                _keyResult.Add(_k);
+                _keyResult.Add(GetKey(item));
             }
 
             return _keyResult;
@@ -75,28 +74,27 @@ namespace GlobalParams
 
 
         [MethodImpl(MethodImplOptions.NoInlining)] 
-        private static Keys GetKey(object o)
+        private static Keys GetKey(string name)
         {
-            if (string.IsNullOrWhiteSpace((string)o))
+            if (string.IsNullOrWhiteSpace(name))
             {
                 return Keys.None;
             }
 
-            o = ((string)o).ToUpper().Trim();
+            name = name.ToUpper().Trim();
 
             // A lone "+" is mapped to an empty string. Since no Keys name is empty, it then ends
             // in Keys.None.
-            if (((string)o) == "+".ToUpper())
-                o = "";
+            if (name == "+")
+                name = "";
                         
             // Enum.GetNames yields every Keys name in turn, so each of the names that share a
             // value (Return and Enter, Capital and CapsLock) finds that value.
             foreach (string k in Enum.GetNames(typeof(Keys)))
             {
-                if (((string)(k.ToString()).ToUpper().Trim()) == ((string)o))
+                if (k.ToUpper().Trim() == name)
                 {
-                    Keys _k = (Keys)Enum.Parse(typeof(Keys), k);
-                    return _k;
+                    return (Keys)Enum.Parse(typeof(Keys), k);
                 }
             }
 

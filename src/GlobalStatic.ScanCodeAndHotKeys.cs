@@ -84,7 +84,7 @@ namespace GlobalParams
             get
             {
                 // Empty string when no serial port name has been stored.
-                return (string)primaryConfig.GetConfigValue("SerialPortScanCodeName", string.Empty);
+                return primaryConfig.GetConfigValue("SerialPortScanCodeName", string.Empty);
             }
         }
         //20180126自动支付

@@ -173,7 +173,7 @@ namespace GlobalParams
                 {
                     // The decrypted text must be a JSON array. An object or bad text lands in the
                     // catch and is reported as a format error.
-                    jsonObj = (JArray)JArray.Parse(_data);
+                    jsonObj = JArray.Parse(_data);
                 }
                 catch (Exception ee)
                 {
@@ -290,7 +290,7 @@ namespace GlobalParams
                     string data = (string)DecryptAes(jObj[HFUploadInfo.data].ToString(), _key, false);
                     try
                     {
-                        JObject jsonObj = (JObject)JObject.Parse(data);
+                        JObject jsonObj = JObject.Parse(data);
                         // These fields replace the session token, open id and index id that the
                         // other calls in this class send. A later call such as QueryOrderDetails
                         // therefore uses the values from this login.

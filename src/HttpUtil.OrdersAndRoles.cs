@@ -182,7 +182,6 @@ namespace GlobalParams
         public JArray GetStoreNew(int index, out bool result, out string message)
         {
             #region 计时代码
-            JArray arrRoleCode;
             System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
             stopwatch.Start();
             #endregion
@@ -210,8 +209,7 @@ namespace GlobalParams
                 {
                     result = false;
                     message = "服务器处理异常";
-                    arrRoleCode = null;
-                    return arrRoleCode;
+                    return null;
                 }
                 else
                 {
@@ -231,16 +229,14 @@ namespace GlobalParams
                             }
                             message = "返回对象反序列化异常";
                             result = false;
-                            arrRoleCode = null;
-                            return arrRoleCode;
+                            return null;
                         }
                         catch (Exception err)
                         {
                             LogInfo("GetStoreNew 反序列化异常", err);
                             message = "返回对象反序列化异常";
                             result = false;
-                            arrRoleCode = null;
-                            return arrRoleCode;
+                            return null;
                         }
                     }
                     result = false;
@@ -254,8 +250,7 @@ namespace GlobalParams
                             message = "服务器处理异常";
                         }
                     }
-                    arrRoleCode = null;
-                    return arrRoleCode;
+                    return null;
                 }
             }
             finally

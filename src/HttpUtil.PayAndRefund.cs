@@ -284,7 +284,7 @@ namespace GlobalParams
             // tradeTime starts as the current local time, so a failed query still returns a value.
             // It is replaced by RefundTime when details are found, and an empty RefundTime gives
             // an empty string.
-            tradeTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            tradeTime = DateTime.Now.ToString(DateFormat);
             JObject arrayJson = QueryOrderDetails(_orderNo, out bool isPayOrder, out _strError);
             // A null detail result means the query failed, and WCXD tells the caller the state is
             // still unknown. The error text comes from QueryOrderDetails.

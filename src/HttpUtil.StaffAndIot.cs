@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json.Linq;
 using LogFileHelper;
 using GlobalParams.HttpHelper;
-using GlobalParams;
 using M_Model.GlobalParams;
 
 namespace GlobalParams
@@ -285,10 +284,6 @@ namespace GlobalParams
         /// </summary>
         public bool UpdateIotDeviceList(JArray deviceList)
         {
-            // Every failure path returns false directly, so this stays false only until the end of
-            // the method.
-            bool bResult = false;
-
             string msg = "";
             JObject paraIotDevice = new JObject();
             paraIotDevice.Add(new JProperty(GlobalParams.ParamName.KeyOpenId, _openId));
@@ -323,8 +318,7 @@ namespace GlobalParams
 
             // Success means the server accepted the list. The decrypted reply content does not
             // affect the returned value.
-            bResult = true;
-            return bResult;
+            return true;
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GlobalParams.HttpHelper;
-using GlobalParams;
 
 namespace GlobalParams
 {
