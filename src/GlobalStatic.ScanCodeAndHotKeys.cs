@@ -140,20 +140,20 @@ namespace GlobalParams
 
                         // The node text and attributes mirror the tuple fields, so the next run
                         // reads these defaults back from the file instead of rebuilding them.
-                        var xmlnode = primaryConfig.CreateXmlNode(node, "Node");
-                        xmlnode.SetAttribute("PayWayCode", wechatpay.Item1);
-                        xmlnode.SetAttribute("BarCodeRegex", wechatpay.Item3);
-                        xmlnode.InnerText = wechatpay.Item2;
+                        var wechatpayNode = primaryConfig.CreateXmlNode(node, "Node");
+                        wechatpayNode.SetAttribute("PayWayCode", wechatpay.Item1);
+                        wechatpayNode.SetAttribute("BarCodeRegex", wechatpay.Item3);
+                        wechatpayNode.InnerText = wechatpay.Item2;
 
-                        var xmlnode1 = primaryConfig.CreateXmlNode(node, "Node");
-                        xmlnode1.SetAttribute("PayWayCode", alipay.Item1);
-                        xmlnode1.SetAttribute("BarCodeRegex", alipay.Item3);
-                        xmlnode1.InnerText = alipay.Item2;
+                        var alipayNode = primaryConfig.CreateXmlNode(node, "Node");
+                        alipayNode.SetAttribute("PayWayCode", alipay.Item1);
+                        alipayNode.SetAttribute("BarCodeRegex", alipay.Item3);
+                        alipayNode.InnerText = alipay.Item2;
 
-                        var xmlnode2 = primaryConfig.CreateXmlNode(node, "Node");
-                        xmlnode2.SetAttribute("PayWayCode", jdpay.Item1);
-                        xmlnode2.SetAttribute("BarCodeRegex", jdpay.Item3);
-                        xmlnode2.InnerText = jdpay.Item2;
+                        var jdpayNode = primaryConfig.CreateXmlNode(node, "Node");
+                        jdpayNode.SetAttribute("PayWayCode", jdpay.Item1);
+                        jdpayNode.SetAttribute("BarCodeRegex", jdpay.Item3);
+                        jdpayNode.InnerText = jdpay.Item2;
 
                         // Saved at once so the defaults are on disk before the list is first
                         // returned.

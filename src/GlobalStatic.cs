@@ -264,10 +264,10 @@ namespace GlobalParams
         {
             get
             {
-                int LoginType = 1;
-                if (Int32.TryParse(this._userConfig.Element("LoginType").Value, out LoginType))
+                int loginType = 1;
+                if (Int32.TryParse(this._userConfig.Element("LoginType").Value, out loginType))
                 {
-                    return LoginType;
+                    return loginType;
                 }
                 return 1;
             }
