@@ -43,7 +43,7 @@ namespace GlobalParams
             LogHelper.Log.Error((string)message, (Exception)exception);
         }
 
-        internal static object GetJsonValue2(object token, object key)
+        internal static object GetTokenValue(object token, object key)
         {
             // A JObject needs a string key and a JArray an int key. A JValue throws
             // InvalidOperationException for any key.

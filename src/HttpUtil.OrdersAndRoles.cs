@@ -137,11 +137,11 @@ namespace GlobalParams
                 }
                 else
                 {
-                    string roll = ret["errCode"].ToString();
+                    string errCode = ret["errCode"].ToString();
                     string msg = ret["errMsg"].ToString();
                     // Success here needs both errCode "success" and this exact errMsg text;
                     // otherwise the server's errMsg is returned as the error.
-                    if (roll.Equals("success") && msg.Equals("请求参数未经加密"))
+                    if (errCode.Equals("success") && msg.Equals("请求参数未经加密"))
                     {
                         string data = (string)DecryptAes(ret["data"].ToString(), _key, false);
 
@@ -300,10 +300,10 @@ namespace GlobalParams
             else
             {
                 string msg = ret["errMsg"].ToString();
-                string roll = ret["errCode"].ToString();
+                string errCode = ret["errCode"].ToString();
                 // Success here needs both errCode "success" and this exact errMsg text; any other
                 // message, even with errCode "success", falls through to the error path.
-                if (msg.Equals("请求参数未经加密") && roll.Equals("success"))
+                if (msg.Equals("请求参数未经加密") && errCode.Equals("success"))
                 {
                     // The pending role, group and merchant number are recorded before decryption,
                     // so they stay set even when parsing the reply then fails.

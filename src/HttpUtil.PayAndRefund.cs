@@ -45,19 +45,19 @@ namespace GlobalParams
             if (goodsDetail != null)
             {
                 JArray goodsArr = new JArray();
-                JObject oo = null;
+                JObject goods = null;
                 foreach (var row in goodsDetail)
                 {
                     // Lines with a count of zero or less are dropped, so returned or cancelled
                     // lines are not sent to the gateway.
                     if (row.goodsCount > 0)
                     {
-                        oo = new JObject();
-                        oo.Add(new JProperty("goodsCode", row.goodsCode));
-                        oo.Add(new JProperty("goodsName", row.goodsName));
-                        oo.Add(new JProperty("goodsCount", row.goodsCount.ToString()??""));
-                        oo.Add(new JProperty("goodsPrice", row.goodsPrice));
-                        goodsArr.Add(oo);
+                        goods = new JObject();
+                        goods.Add(new JProperty("goodsCode", row.goodsCode));
+                        goods.Add(new JProperty("goodsName", row.goodsName));
+                        goods.Add(new JProperty("goodsCount", row.goodsCount.ToString()));
+                        goods.Add(new JProperty("goodsPrice", row.goodsPrice));
+                        goodsArr.Add(goods);
                     }
                 }
                 // goodsDetail is sent as a JSON string, not as a nested array. When goodsDetail is
@@ -73,16 +73,16 @@ namespace GlobalParams
             AddHeader("openId", _openId);
             //调用支付接口
             var url = ContextFactory.GetContext().GetPayUrl();
-            JObject dic = SendAuthenticatedRequest(url, body, out _errorMessage);
+            JObject ret = SendAuthenticatedRequest(url, body, out _errorMessage);
             // A null reply means no usable answer came back. WCXD leaves the payment state
             // undetermined, so it should not be treated as a failure.
-            if (dic == null)
+            if (ret == null)
             {
                 _errorMessage = "接口请求异常";
                 return PayResult.WCXD;
             }
-            string result = dic["result"].ToStringNew();
-            string resultCode = dic["errorCode"].ToStringNew();
+            string result = ret["result"].ToStringNew();
+            string resultCode = ret["errorCode"].ToStringNew();
             // Success needs both result "0" and errorCode "AYB000". Any other pair returns E,
             // which marks a definite failure rather than an unknown state.
             if (result == "0" && resultCode == "AYB000")
@@ -92,7 +92,7 @@ namespace GlobalParams
                 // gone through and needs a status query.
                 try
                 {
-                    string contents = EncryptHelper.AESDecrypt(dic["content"].ToString(), _key, false);
+                    string contents = EncryptHelper.AESDecrypt(ret["content"].ToString(), _key, false);
                     LogHelper.Log.Warn("返回的详细数据的json" + contents);
                     JObject arrayJson = JObject.Parse(contents);
                     _orderNo = arrayJson["tradeIndex"].ToStringNew();
@@ -122,7 +122,7 @@ namespace GlobalParams
                 // errorMsg is used only when that text is blank.
                 if (string.IsNullOrWhiteSpace(_errorMessage))
                 {
-                    _errorMessage = dic["errorMsg"].ToStringNew();
+                    _errorMessage = ret["errorMsg"].ToStringNew();
                 }
                 return PayResult.E;
             }
@@ -192,7 +192,7 @@ namespace GlobalParams
 
             //请求后台      
             var url = ContextFactory.GetContext().GetRefundUrl();
-            JObject dic = SendAuthenticatedRequest(url, body, out strError);
+            JObject ret = SendAuthenticatedRequest(url, body, out strError);
             // Any exception while reading or decrypting the reply is logged and returns WCXD, as
             // the refund may have gone through. The finally block logs the end of the refund on
             // every path.
@@ -200,14 +200,14 @@ namespace GlobalParams
             {
                 // As with Pay, a null reply is reported as WCXD, which means the refund state is
                 // unknown.
-                if (dic == null)
+                if (ret == null)
                 {
                     strError = "接口请求出现异常";
                     return PayResult.WCXD;
                 }
-                else if (dic["errorCode"].ToStringNew() == "AYB000")
+                else if (ret["errorCode"].ToStringNew() == "AYB000")
                 {
-                    string JsonContent = EncryptHelper.AESDecrypt(dic["content"].ToStringNew(), _key, false);
+                    string JsonContent = EncryptHelper.AESDecrypt(ret["content"].ToStringNew(), _key, false);
                     LogHelper.Log.Warn("退款返回结果" + JsonContent);
                     // Only errorCode is checked here, not result; after decryption ParsePayResult
                     // decides the outcome.
@@ -220,7 +220,7 @@ namespace GlobalParams
                 {
                     if (string.IsNullOrWhiteSpace(strError))
                     {
-                        strError = dic["errorMsg"].ToStringNew();
+                        strError = ret["errorMsg"].ToStringNew();
                     }
                     return PayResult.E;
                 }

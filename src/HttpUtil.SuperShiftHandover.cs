@@ -401,7 +401,7 @@ namespace GlobalParams
             return Convert.ToBase64String((byte[])bytes);
         }
 
-        internal static void AddToContainer2(object container, object content)
+        internal static void AddToContainer(object container, object content)
         {
             ((JContainer)container).Add(content);
         }
