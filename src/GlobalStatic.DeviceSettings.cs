@@ -213,7 +213,7 @@ namespace GlobalParams
             {
                 if (_loadSoundSpeed)
                 {
-                    // Only while _loadSoundSpeed is set is the speed reloaded from config and clamped to
+                    // Only on the first read is the speed loaded from config and clamped to
                     // -4..4. For example, a stored 7 reads as 4 and a stored -9 as -4. Otherwise
                     // the last value held in _soundSpeed is returned as it is.
                     _soundSpeed = primaryConfig.GetInt("SoundSpeed", 0);
@@ -229,7 +229,7 @@ namespace GlobalParams
             set
             {
                 // The setter keeps value unclamped in both the field and config, so an
-                // out-of-range speed is returned raw until a read with _loadSoundSpeed set clamps it.
+                // out-of-range speed is returned raw; only the first read after a start clamps it.
                 _soundSpeed = value;
                 primaryConfig.SetValueByKey("SoundSpeed", value);
             }
