@@ -21,7 +21,7 @@ namespace GlobalParams
             bool lNetErr = false;
             string lAction = "";
             string lDetail = "";
-            int lAccess = 0;
+            int lCallState = 0;
             JObject lRoleResult = null;
             if (err != "TokenExpired" && err != "TokenInvalid" && err != "Relogin")
             {
@@ -30,7 +30,7 @@ namespace GlobalParams
             num = 0;
             if (GetLoginType(GetGlobalStatic()) == 0)
             {
-                lAccess = CallState;
+                lCallState = CallState;
                 while (num < 3)
                 {
                     allSuccess = Login(UserName, Credential, out msg, out lNetErr);
@@ -42,7 +42,7 @@ namespace GlobalParams
                     Thread.Sleep(100);
                 }
                 lAction = "重新登录";
-                if (allSuccess && lAccess == 4)
+                if (allSuccess && lCallState == 4)
                 {
                     lRoleResult = null;
                     num = 0;
